@@ -247,7 +247,7 @@ public class HudElement : MonoBehaviour {
 	/// Passing -1 shows only the suffix. Because textNode shares the font's material, colour
 	/// changes here affect every text that uses this font.
 	/// </summary>
-	public void setText(int outValue, string additional, bool enrage) {
+	public void setText(int outValue, string additional, bool enrage = false) {
 		textNode.text = (outValue == -1 ? string.Empty : outValue.ToString()) + additional;
 		
 		// add enrage flash effect
