@@ -135,7 +135,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
-		public bool loop, mute;
+		public bool loop, mute, playOnAwake = true;
 		public int priority = 128;
 		bool playing;
 		float playedFrom;

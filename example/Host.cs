@@ -1,0 +1,106 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Reads the input commands, one a line, and plays them into the running scenes:
+/// wait SECONDS, click NAME, touch NAME SECONDS [DX DY], key Escape, tilt X, show, quit.
+/// </summary>
+public static class Host
+{
+	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	/// <summary>One frame, with the contacts of the player's car checked before it.</summary>
+	public static void Frame()
+	{
+		Contacts.Check();
+		EngineHost.Frame();
+	}
+
+	public static void Wait(float seconds)
+	{
+		int n = Mathf.Max(1, (int)Math.Ceiling(seconds / EngineHost.FrameTime - 1e-4));
+		for (int i = 0; i < n && !EngineHost.QuitRequested; i++) Frame();
+	}
+
+	/// <summary>
+	/// The centre (y up) of the named GUI element, or of an OnGUI button with that label (spaces
+	/// written as underscores).
+	/// </summary>
+	public static Vector2? Find(string name)
+	{
+		GUIElement e = EngineHost.FindGuiElement(name);
+		if (e != null) return e.GetScreenRect().center;
+		foreach (var b in GUI.LastButtons)
+			if (b.Key == name.Replace('_', ' ')) return new Vector2(b.Value.center.x, Screen.height - b.Value.center.y);
+		return null;
+	}
+
+	public static bool Click(string name)
+	{
+		Vector2? p = Find(name);
+		if (p == null) { Console.WriteLine("[host] nothing named '" + name + "' to click"); return false; }
+		Input.PressMouse(p.Value);
+		Frame();
+		Input.ReleaseMouse(p.Value);
+		Frame();
+		return true;
+	}
+
+	/// <summary>Holds a touch on the element, moving it by (dx, dy) a frame, then lifts it.</summary>
+	public static bool Touch(string name, float seconds, float dx = 0, float dy = 0)
+	{
+		Vector2? p = Find(name);
+		if (p == null) { Console.WriteLine("[host] nothing named '" + name + "' to touch"); return false; }
+		Vector2 pos = p.Value, delta = new Vector2(dx, dy);
+		int frames = Mathf.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
+		Input.touches = new[] { new UnityEngine.Touch(1, pos, TouchPhase.Began, Vector2.zero) };
+		Frame();
+		for (int i = 1; i < frames; i++)
+		{
+			pos += delta;
+			Input.touches = new[] { new UnityEngine.Touch(1, pos, delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved, delta) };
+			Frame();
+		}
+		Input.touches = new[] { new UnityEngine.Touch(1, pos, TouchPhase.Ended, Vector2.zero) };
+		Frame();
+		Input.touches = new UnityEngine.Touch[0];
+		return true;
+	}
+
+	public static void Show()
+	{
+		foreach (GUIElement e in EngineHost.VisibleGuiElements())
+		{
+			GUIText t = e as GUIText;
+			Rect r = e.GetScreenRect();
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] {0} {1} at ({2:F0}, {3:F0})", t != null ? "text" : "texture", t != null ? "'" + t.text.Replace("\n", " / ") + "'" : e.name, r.center.x, r.center.y));
+		}
+		foreach (string l in GUI.LastLabels) Console.WriteLine("[screen] label '" + l.Trim().Replace("\n", " / ") + "'");
+		foreach (var b in GUI.LastButtons) Console.WriteLine("[screen] button '" + b.Key + "'");
+	}
+
+	public static void Run(TextReader input)
+	{
+		string line;
+		while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (a.Length == 0 || a[0].StartsWith("#")) continue;
+			Console.WriteLine("> " + line.Trim());
+			switch (a[0])
+			{
+				case "wait": Wait(F(a[1])); break;
+				case "click": Click(a[1]); break;
+				case "touch": Touch(a[1], F(a[2]), a.Length > 4 ? F(a[3]) : 0, a.Length > 4 ? F(a[4]) : 0); break;
+				case "key": Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); Frame(); break;
+				case "tilt": Input.acceleration = new Vector3(F(a[1]), 0, 0); break;
+				case "show": Show(); break;
+				case "quit": return;
+				default: Console.WriteLine("[host] unknown command"); break;
+			}
+		}
+	}
+}

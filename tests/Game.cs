@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>Starts the example's scenes on a fresh engine and a fresh data folder.</summary>
+public static class Game
+{
+	public static void Fresh(bool ads = false)
+	{
+		EngineHost.Reset();
+		EngineHost.Print = s => { };
+		Contacts.Reset();
+		Screen.width = 800; Screen.height = 480;
+		Time.timeScale = 1;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "parking-tests", Guid.NewGuid().ToString("N"));
+		if (ads) AdScenes.Register(); else GameScenes.Register();
+	}
+
+	public static void Start(string scene) { EngineHost.Start(EngineHost.SceneIndex(scene)); }
+
+	/// <summary>Runs frames until the condition holds, for at most that many seconds of game time.</summary>
+	public static bool Until(Func<bool> condition, float seconds = 30)
+	{
+		for (int i = 0; i < seconds * 30 && !condition(); i++) Host.Frame();
+		return condition();
+	}
+
+	public static T Field<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+	}
+
+	public static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+}
+
+public static class Level
+{
+	/// <summary>Starts world_[car] at that mission, past the first-start tutorial, and waits out the countdown.</summary>
+	public static LevelController Start(int car, int mission, bool easy)
+	{
+		PlayerPrefs.SetInt("FirstStart", 9);
+		GlobalInit.GameState.setRankRESET();
+		GlobalInit.Setting.Sound = GlobalInit.Setting.Music = 1;
+		GlobalInit.Setting.Quality = 1;
+		GlobalInit.GameState.LoadCar = car;
+		GlobalInit.GameState.LoadMission = mission;
+		GlobalInit.GameState.LoadAsEasy = easy ? 1 : 0;
+		Game.Start("world_" + GlobalInit.CarStates[car - 1].Name);
+		LevelController level = Game.Find<LevelController>("_logic");
+		Game.Until(() => level.levelHasStarted, 10);
+		return level;
+	}
+
+	public static Transform Car { get { return GameObject.Find("Car").transform; } }
+}
