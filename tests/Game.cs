@@ -15,6 +15,15 @@ public static class Game
 		Time.timeScale = 1;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "parking-tests", Guid.NewGuid().ToString("N"));
 		if (ads) AdScenes.Register(); else GameScenes.Register();
+		// The Java side keeps its state for the process; each test starts it anew.
+		com.belrevik.googleplayservices.AppManager.free();
+		com.belrevik.googleplayservices.BannerManager.free();
+		com.belrevik.googleplayservices.BannerManager.Loads = com.belrevik.googleplayservices.BannerManager.Prepared = 0;
+		com.belrevik.googleplayservices.InterstitialManager.free();
+		com.belrevik.googleplayservices.InterstitialManager.Loads = com.belrevik.googleplayservices.InterstitialManager.Opened = 0;
+		UnityEngine.Advertisements.Advertisement.ShowCount = 0;
+		Debug.isDebugBuild = true;
+		Application.systemLanguage = SystemLanguage.English;
 	}
 
 	public static void Start(string scene) { EngineHost.Start(EngineHost.SceneIndex(scene)); }
@@ -53,4 +62,15 @@ public static class Level
 	}
 
 	public static Transform Car { get { return GameObject.Find("Car").transform; } }
+}
+
+public static class Repo
+{
+	/// <summary>A file of the repository, found upward from the test binaries.</summary>
+	public static string File(string relative)
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!System.IO.File.Exists(Path.Combine(dir, "Parking.slnx"))) dir = Path.GetDirectoryName(dir);
+		return Path.Combine(dir, relative);
+	}
 }
