@@ -3,6 +3,9 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
+// The engine stand-in is one per process, so the tests take turns.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Starts the example's scenes on a fresh engine and a fresh data folder.</summary>
 public static class Game
 {
@@ -23,6 +26,7 @@ public static class Game
 		com.belrevik.googleplayservices.InterstitialManager.Loads = com.belrevik.googleplayservices.InterstitialManager.Opened = 0;
 		UnityEngine.Advertisements.Advertisement.ShowCount = 0;
 		Debug.isDebugBuild = true;
+		SystemInfo.systemMemorySize = 1024;
 		Application.systemLanguage = SystemLanguage.English;
 	}
 
