@@ -59,6 +59,7 @@ public static class WorldScene
 			Reason = Hud("hud_reason", 0.5f, 0.5f),
 			Zones = Hud("hud_zones", 0.9f, 0.92f, HudElement.PositionProp.BlendMode.DefaultInside),
 		};
+		level.outHUD.Lifes.attachedSound = Sound("hud_lifes_sound", null, 0.3f);
 		level.simLoad = Button("sim_load", 0.5f, 0.5f, "Loading...");
 		level.multiLangStrings = reasons.Select(r => new LevelController.multiLangString { usingName = r, English = r, German = "", French = "", Russian = "" }).ToArray();
 		MobileCarController.TouchButton[] hud = new[] { Touch("hud_throttle", 0.9f, 0.2f), Touch("hud_brake", 0.74f, 0.15f), Touch("hud_reverse", 0.9f, 0.47f),
@@ -137,7 +138,7 @@ public static class WorldScene
 		GameObject g = Go("timezone", group, 0, 0, z);
 		TimeZoneController t = g.AddComponent<TimeZoneController>();
 		t.zone = Mesh("timezone_visual", g.transform).gameObject;
-		t.givenTime = 15;
+		t.givenTime = 10;
 		t.minZoneId = minZoneId;
 		t.connectToZone = connectToZone;
 	}

@@ -50,12 +50,12 @@ public static class Game
 public static class Level
 {
 	/// <summary>Starts world_[car] at that mission, past the first-start tutorial, and waits out the countdown.</summary>
-	public static LevelController Start(int car, int mission, bool easy)
+	public static LevelController Start(int car, int mission, bool easy, int quality = 1)
 	{
-		PlayerPrefs.SetInt("FirstStart", 9);
-		GlobalInit.GameState.setRankRESET();
+		if (!PlayerPrefs.HasKey("FirstStart")) PlayerPrefs.SetInt("FirstStart", 9);
+		if (!PlayerPrefs.HasKey("Rank_Compact_1_E")) GlobalInit.GameState.setRankRESET();
 		GlobalInit.Setting.Sound = GlobalInit.Setting.Music = 1;
-		GlobalInit.Setting.Quality = 1;
+		GlobalInit.Setting.Quality = quality;
 		GlobalInit.GameState.LoadCar = car;
 		GlobalInit.GameState.LoadMission = mission;
 		GlobalInit.GameState.LoadAsEasy = easy ? 1 : 0;
@@ -66,6 +66,34 @@ public static class Level
 	}
 
 	public static Transform Car { get { return GameObject.Find("Car").transform; } }
+
+	/// <summary>Puts the car at that point of the track, heading on and standing still.</summary>
+	public static void Teleport(float z, float heading = 0)
+	{
+		Car.position = new Vector3(0, 0, z);
+		Car.rotation = Quaternion.Euler(0, heading, 0);
+		Car.GetComponent<Rigidbody>().velocity = Vector3.zero;
+	}
+
+	public static string Hud(string name) { return GameObject.Find(name + "_attachedText").guiText.text; }
+
+	/// <summary>Passes each zone of the current mission in turn, as far as the given zone id.</summary>
+	public static void Drive(params float[] stops)
+	{
+		foreach (float z in stops) { Teleport(z); Host.Wait(0.2f); }
+	}
+}
+
+public static class Wall
+{
+	/// <summary>A solid box on the default layer, which costs the car a life when hit.</summary>
+	public static GameObject At(float z)
+	{
+		GameObject wall = new GameObject("wall");
+		wall.transform.position = new Vector3(0, 0, z);
+		wall.AddComponent<BoxCollider>().size = new Vector3(4, 2, 0.5f);
+		return wall;
+	}
 }
 
 public static class Repo
