@@ -78,9 +78,9 @@ public static class WorldScene
 		switch (index)
 		{
 			case 0:
-				// The sample input stops the car here: 2 s of throttle, then the brake.
+				// The sample input stops the car here: 2.6 s of throttle, then the brake.
 				DriveThru(group.transform, 1, 5, false);
-				Parking(group.transform, 2, 10.55f);
+				Parking(group.transform, 2, 10.12f);
 				break;
 			case 1:
 				TimeZone(group.transform, 3, 1, 2);
@@ -247,23 +247,7 @@ public static class WorldScene
 		control.steeringWheel = new MobileCarController.MobileSteeringWheel { texture = Tex("steering_wheel", 240, 240), maximumAngle = 500, wheelFreeSpeed = 500 };
 		control.cam = camControl;
 
-		CarBehavior behavior = car.AddComponent<CarBehavior>();
-		behavior.cam = camControl;
-		behavior.rampCheck = true;
-		behavior.throttleProcessing = true;
-		behavior.BlinkerSounds = true;
-		behavior.CameraStats = new CarBehavior.CameraStat { distance = 7, height = 3, pitch = -1.5f, fov = 45, topViewHeight = 10, topViewFov = 55 };
-		behavior.lightFx = new CarBehavior.LightFx
-		{
-			brakeLights = Mesh("brake_lights", car.transform).gameObject, brakeGlow = new[] { Glow("brake_glow", car.transform) },
-			reverseLights = Mesh("reverse_lights", car.transform).gameObject, reverseGlow = new[] { Glow("reverse_glow", car.transform) },
-			blinkerLeft = Mesh("blinker_left", car.transform).gameObject, blinkerLeftGlow = new[] { Glow("blinker_left_glow", car.transform) },
-			blinkerRight = Mesh("blinker_right", car.transform).gameObject, blinkerRightGlow = new[] { Glow("blinker_right_glow", car.transform) },
-			shadow = Mesh("car_shadow", car.transform).gameObject, shadowAlign = true, blinkThreshold = 0.6f, minTimeBeforeBlink = 2.5f,
-		};
-		behavior.skidSmoke = new CarBehavior.SkidSmoke { RearLeft = Go("skid_left", car.transform).AddComponent<ParticleSystem>(), RearRight = Go("skid_right", car.transform).AddComponent<ParticleSystem>() };
-		behavior.exhaustSmoke = new CarBehavior.ExhaustSmoke { PsIdle = Go("exhaust_idle", car.transform).AddComponent<ParticleSystem>(), PsDrive = Go("exhaust_drive", car.transform).AddComponent<ParticleSystem>(), shotAtRpm = 3000 };
-
+		// Before CarBehavior, which asks in its Start whether the blinker sounds are usable.
 		CarSoundController sounds = car.AddComponent<CarSoundController>();
 		sounds.Throttle = Audio("snd_throttle", car, 0.8f, 1, true);
 		sounds.Idle = Audio("snd_idle", car, 0.6f, 1, true);
@@ -277,6 +261,25 @@ public static class WorldScene
 		sounds.Scrape = Audio("snd_scrape", car, 0.7f, 1, false);
 		sounds.blinker = new CarSoundController.BlinkAudio { On = Sound("snd_blink_on", car.transform, 0.2f), Off = Sound("snd_blink_off", car.transform, 0.2f), Loop = Sound("snd_blink_loop", car.transform, 0.4f, false, true) };
 		foreach (Transform t in car.transform) if (t.GetComponent<AudioSource>() != null) t.gameObject.tag = "SoundFx";
+
+		CarBehavior behavior = car.AddComponent<CarBehavior>();
+		behavior.cam = camControl;
+		behavior.rampCheck = true;
+		behavior.throttleProcessing = true;
+		behavior.shiftUpOne = 3000; behavior.shiftUpTwo = 4200;
+		behavior.accelGearOne = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.6f));
+		behavior.BlinkerSounds = true;
+		behavior.CameraStats = new CarBehavior.CameraStat { distance = 7, height = 3, pitch = -1.5f, fov = 45, topViewHeight = 10, topViewFov = 55 };
+		behavior.lightFx = new CarBehavior.LightFx
+		{
+			brakeLights = Mesh("brake_lights", car.transform).gameObject, brakeGlow = new[] { Glow("brake_glow", car.transform) },
+			reverseLights = Mesh("reverse_lights", car.transform).gameObject, reverseGlow = new[] { Glow("reverse_glow", car.transform) },
+			blinkerLeft = Mesh("blinker_left", car.transform).gameObject, blinkerLeftGlow = new[] { Glow("blinker_left_glow", car.transform) },
+			blinkerRight = Mesh("blinker_right", car.transform).gameObject, blinkerRightGlow = new[] { Glow("blinker_right_glow", car.transform) },
+			shadow = Mesh("car_shadow", car.transform).gameObject, shadowAlign = true, blinkThreshold = 0.6f, minTimeBeforeBlink = 2.5f,
+		};
+		behavior.skidSmoke = new CarBehavior.SkidSmoke { RearLeft = Go("skid_left", car.transform).AddComponent<ParticleSystem>(), RearRight = Go("skid_right", car.transform).AddComponent<ParticleSystem>() };
+		behavior.exhaustSmoke = new CarBehavior.ExhaustSmoke { PsIdle = Go("exhaust_idle", car.transform).AddComponent<ParticleSystem>(), PsDrive = Go("exhaust_drive", car.transform).AddComponent<ParticleSystem>(), shotAtRpm = 3000 };
 
 		car.AddComponent<AerodynamicResistance>();
 		GameObject engine = Go("engine_start", car.transform);

@@ -174,7 +174,7 @@ public class LevelTests
 		LevelController level = Level.Start(1, 1, false);
 		Host.Wait(idle);
 		level.lifes -= livesLost;
-		Level.Drive(5, 10.55f);
+		Level.Drive(5, 10.12f);
 		Assert.True(Game.Until(() => level.FinishVictory.active, 10));
 		Assert.Equal(rank, GS.getRank("Compact", 1, false));
 		Assert.Equal(0, GS.getRank("Compact", 2, false));
@@ -204,7 +204,7 @@ public class LevelTests
 		GS.setRank("Compact", 1, 3, false);
 		LevelController level = Level.Start(1, 1, false);
 		level.lifes -= 1;
-		Level.Drive(5, 10.55f);
+		Level.Drive(5, 10.12f);
 		Assert.True(Game.Until(() => level.FinishVictory.active, 10));
 		Host.Wait(2);
 		Assert.Equal(3, GS.getRank("Compact", 1, false));
@@ -227,7 +227,7 @@ public class LevelTests
 	{
 		GS.VAC = 3;
 		LevelController level = Level.Start(1, 1, true);
-		Level.Drive(5, 10.55f);
+		Level.Drive(5, 10.12f);
 		Assert.True(Game.Until(() => level.FinishVictory.active && level.FinishVictory.Next.clickable, 15));
 		Host.Wait(1);
 		Host.Click("victory_next");

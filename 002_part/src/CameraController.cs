@@ -210,7 +210,7 @@ public class CameraController : MonoBehaviour
 		{
 			// Looks up the target by name every frame until it exists.
 			if(GameObject.Find("camTarget")==true)
-				camTarget = GameObject.Find("camTarget").transform;
+				topViewTarget = camTarget = GameObject.Find("camTarget").transform;
 		}
 	}
 
