@@ -161,6 +161,8 @@ public static class FrontScenes
 		for (int i = 0; i < GlobalInit.CarStates.Length; i++) m.entry[i + 1] = Entry(GlobalInit.CarStates[i].Name, i);
 		m.CarMat = new MainMenuController.CarMaterials { Body = Mat("car_body"), Lights = Mat("car_lights"), Shadow = Mat("car_shadow"), Wheel = Mat("car_wheel"), Hidden = Mat("hidden") };
 
+		UiHelpers(m);
+
 		// The notice that the first start shows; it closes itself when clicked.
 		EngineHost.AddResource("Prefabs/notice_quality", EngineHost.Prefab(() =>
 		{
@@ -168,6 +170,62 @@ public static class FrontScenes
 			notice.gameObject.AddComponent<ClickThruTip>();
 			return notice.gameObject;
 		}));
+	}
+
+	/// <summary>The menu's art and effects, taken from Resources by size mode and language.</summary>
+	static void UiHelpers(MainMenuController m)
+	{
+		foreach (string mode in new[] { "_LD", "_MD", "_HD" })
+		{
+			EngineHost.AddResource("UI/Menu/background" + mode, Tex("background" + mode, 8, 8));
+			EngineHost.AddResource("UI/Menu/title" + mode, new Font { name = "title" + mode });
+		}
+		EngineHost.AddResource("UI/Menu/flag_LD_EN", Tex("flag_LD_EN", 32, 20));
+		EngineHost.AddResource("UI/Global/fallback", Tex("fallback", 16, 16));
+
+		GameObject background = Go("menu_background");
+		background.transform.localScale = new Vector3(0, 0, 1);
+		UiTextureBuilder bg = background.AddComponent<UiTextureBuilder>();
+		bg.SubPath = "Menu"; bg.TexName = "background"; bg.Capable = UiTextureBuilder.Capabilities.LowMedHigh;
+		bg.Stretch = UiTextureBuilder.StretchMode.FullScreen; bg.AnchorAt = UiTextureBuilder.Anchors.BottomLeft;
+		GameObject flag = Go("menu_flag", null, 0.05f, 0.05f, 2);
+		flag.transform.localScale = new Vector3(0, 0, 1);
+		UiTextureBuilder fl = flag.AddComponent<UiTextureBuilder>();
+		fl.SubPath = "Menu"; fl.TexName = "flag"; fl.Capable = UiTextureBuilder.Capabilities.Low; fl.LanguageCheck = true; fl.AnchorAt = UiTextureBuilder.Anchors.BottomLeft;
+		UiTextBuilder title = Go("menu_title", null, 0.5f, 0.95f, 2).AddComponent<UiTextBuilder>();
+		title.SubPath = "Menu"; title.FontName = "title"; title.AdoptToSize = UiTextBuilder.AdoptSizeMode.LdMdHd;
+		title.guiText.text = "CAR PARKING";
+
+		GUITexture splash = GuiTex("menu_splash", 0.5f, 0.5f, 1024, 512);
+		splash.gameObject.AddComponent<TexToFit>();
+		splash.gameObject.AddComponent<UiFade>().DestroyCompletely = true;
+		GUITexture hint = GuiTex("menu_hint", 0.1f, 0.9f, 8, 8);
+		HudTexButton hb = hint.gameObject.AddComponent<HudTexButton>();
+		hb.texture = new HudTexButton.TextureProp { LD = Tex("hint_ld", 48, 48), HD = Tex("hint_hd", 103, 103) };
+		hb.position = new HudTexButton.PositionProp { x = 0.1f, y = 0.9f, zOrder = 3 };
+		hb.MirrorAblility = true;
+		GuiTex("menu_ad_banner", 0, 0, 8, 8).gameObject.AddComponent<TempAdController>().infoFont = BlankFont;
+		UiShwubble slide = GuiTex("menu_slide", 0.5f, 0.8f, 300, 30).gameObject.AddComponent<UiShwubble>();
+		slide.StartPosition = -0.5f;
+
+		// The cross-promotion image: its path and picture lie in the example's own data folder.
+		string dir = System.IO.Path.Combine(Application.persistentDataPath, "promo");
+		System.IO.Directory.CreateDirectory(dir);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "ad.txt"), "promo.png");
+		System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "promo.png"), Png(512, 256));
+		wsSuperAd ad = Go("menu_superad").AddComponent<wsSuperAd>();
+		ad.ReferenceField = m.mainMenu.More;
+		ad.ca = new System.Uri(System.IO.Path.Combine(dir, "ad.txt")).AbsoluteUri;
+		ad.caa = new System.Uri(dir).AbsoluteUri + "/";
+	}
+
+	/// <summary>The header of a PNG image of that size; the stand-in reads no pixels.</summary>
+	public static byte[] Png(int w, int h)
+	{
+		byte[] png = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 0, 0, 0, 0, 0, 8, 6, 0, 0, 0 };
+		png[16] = (byte)(w >> 24); png[17] = (byte)(w >> 16); png[18] = (byte)(w >> 8); png[19] = (byte)w;
+		png[20] = (byte)(h >> 24); png[21] = (byte)(h >> 16); png[22] = (byte)(h >> 8); png[23] = (byte)h;
+		return png;
 	}
 
 	static ComplexButton Mission(string slot, float x, float y)

@@ -229,6 +229,9 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }
+
+		/// <summary>A coroutine that yields this resumes once it is done: the frame waits for it.</summary>
+		internal bool Finish() { try { task.Wait(TimeSpan.FromSeconds(15)); } catch (AggregateException) { } return true; }
 		public string error
 		{
 			get

@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class UiTests
+{
+	public UiTests() { Game.Fresh(); }
+
+	static void Menu()
+	{
+		PlayerPrefs.SetInt("YouKnowAboutQuality", 1);
+		GlobalInit.GameState.setRankRESET();
+		Game.Start("mainmenu");
+	}
+
+	[Theory]
+	[InlineData(800, 480, "_LD")]
+	[InlineData(1280, 800, "_MD")]
+	[InlineData(1920, 1080, "_HD")]
+	public void BuildersTakeTheirArtBySizeModeAndPlaceIt(int w, int h, string mode)
+	{
+		Screen.width = w; Screen.height = h;
+		Menu();
+		Host.Frame();
+		GUITexture bg = Game.Find<GUITexture>("menu_background");
+		Assert.Equal("background" + mode, bg.texture.name);
+		Assert.Equal(new Rect(0, 0, w, h).ToString(), bg.pixelInset.ToString());
+		Assert.Equal("title" + mode, Game.Find<GUIText>("menu_title").font.name);
+		Assert.Null(GameObject.Find("menu_title").GetComponent<UiTextBuilder>());
+		Assert.Equal("flag_LD_EN", Game.Find<GUITexture>("menu_flag").texture.name);
+	}
+
+	[Fact]
+	public void AMissingTextureFallsBack()
+	{
+		Application.systemLanguage = SystemLanguage.German;
+		Menu();
+		GUITexture flag = Game.Find<GUITexture>("menu_flag");
+		Assert.Equal("fallback", flag.texture.name);
+		Assert.Equal(new Rect(0, 0, 16, 16).ToString(), flag.pixelInset.ToString());
+	}
+
+	[Fact]
+	public void HelpersFitMirrorAndLabelTheirTextures()
+	{
+		GlobalInit.Setting.MirrorHud = 1;
+		Menu();
+		Host.Frame();
+		Assert.Equal(new Rect(-400, 40, 800, 400).ToString(), Game.Find<GUITexture>("menu_splash").pixelInset.ToString());
+		Assert.Equal(0.9f, GameObject.Find("menu_hint").transform.position.x, 3);
+		Assert.Equal(new Rect(-24, -24, 48, 48).ToString(), Game.Find<GUITexture>("menu_hint").pixelInset.ToString());
+		Assert.Equal(48f, Game.Find<GUITexture>("menu_ad_banner").pixelInset.height);
+		Assert.Equal("Ad-Size in width*height: 800px X 48px", Game.Find<GUIText>("adInfo").text);
+	}
+
+	[Fact]
+	public void FadesAndSlidesRunAndQueueTheLastOrder()
+	{
+		Menu();
+		Host.Frame();
+		GUITexture splash = Game.Find<GUITexture>("menu_splash");
+		Transform slide = GameObject.Find("menu_slide").transform;
+		Assert.Equal(-0.5f, slide.position.x, 2);
+		Host.Wait(0.5f);
+		Assert.True(splash.color.a > 0.1f && splash.color.a < 0.4f);
+		Assert.True(slide.position.x > -0.5f && slide.position.x < 0.5f);
+		UiShwubble s = slide.GetComponent<UiShwubble>();
+		s.shwubbleOut();
+		s.shwubbleIn();
+		Host.Wait(0.6f);
+		Assert.True(GameObject.Find("menu_splash") == null);
+		// The queued order starts again from the start position once the first slide is done.
+		Assert.True(slide.position.x < 0);
+		Host.Wait(1);
+		Assert.True(s.FinalPos);
+		Assert.Equal(0.5f, slide.position.x, 2);
+	}
+
+	[Fact]
+	public void TheLevelClockShowsDifficultyMissionAndTime()
+	{
+		Level.Start(1, 3, true);
+		Host.Wait(2.1f);
+		Assert.StartsWith("[EASY] [3] 00:00:02", Game.Find<GUIText>("showtime").text);
+	}
+
+	[Fact]
+	public void ThePromotionImageIsFetchedCachedShownAndClickedOnce()
+	{
+		using (Server server = new Server())
+		{
+			server.Answer("/ad.txt", "promo.png");
+			server.Answers["/promo.png"] = FrontScenes.Png(200, 100);
+			server.Answer("/log", "ok");
+			wsSuperAd ad = Start(server.Url + "ad.txt", server);
+			Assert.True(Game.Until(() => ad.displayTex != null, 10));
+			Assert.Equal(200, ad.displayTex.texture.width);
+			Assert.Equal(new Rect(-93, ad.ReferenceField.pixelInset.y - 49, 93, 47).ToString(), ad.displayTex.pixelInset.ToString());
+			Vector2 p = ad.displayTex.GetScreenRect().center;
+			for (int i = 0; i < 2; i++) { Input.PressMouse(p); Host.Frame(); Input.ReleaseMouse(p); Host.Frame(); }
+			Assert.Single(EngineHost.OpenedUrls);
+			Assert.Contains("play.google.com", EngineHost.OpenedUrls[0]);
+			Assert.True(Game.Until(() => server.Count("action=AdImage") == 1, 10));
+
+			ad = Start(server.Url + "ad.txt", server);
+			Assert.True(Game.Until(() => ad.displayTex != null, 10));
+			Assert.Equal(1, server.Count("/promo.png"));
+		}
+	}
+
+	[Fact]
+	public void AFailedFetchIsRetriedAfterSixSeconds()
+	{
+		using (Server server = new Server())
+		{
+			wsSuperAd ad = Start(server.Url + "missing.txt", server);
+			Assert.True(Game.Until(() => server.Count("/missing.txt") == 1, 10));
+			Host.Wait(5);
+			Assert.Equal(1, server.Count("/missing.txt"));
+			Assert.True(Game.Until(() => server.Count("/missing.txt") == 2, 3));
+			Assert.Null(ad.displayTex);
+		}
+	}
+
+	static wsSuperAd Start(string ca, Server server)
+	{
+		Menu();
+		wsSuperAd ad = Game.Find<wsSuperAd>("menu_superad");
+		ad.ca = ca; ad.caa = server.Url; ad.cla = server.Url + "log";
+		return ad;
+	}
+
+	[Fact]
+	public void LevelStatesAndMenuActionsReachTheirUrl()
+	{
+		using (Server server = new Server())
+		{
+			server.Answer("/level", "ok");
+			server.Answer("/menu", "ok");
+			PlayerPrefs.SetInt("FirstStart", 9);
+			GlobalInit.GameState.setRankRESET();
+			GlobalInit.GameState.LoadCar = 1; GlobalInit.GameState.LoadMission = 2; GlobalInit.GameState.LoadAsEasy = 0;
+			Game.Start("world_Compact");
+			LevelController level = Game.Find<LevelController>("_logic");
+			level.lga = server.Url + "level";
+			Game.Until(() => level.levelHasStarted, 5);
+			Input.ReleaseKey(KeyCode.Escape);
+			Host.Frame();
+			Host.Click("pause_exit");
+			Assert.True(Game.Until(() => server.Count("state=Cancel") == 1, 10));
+			Assert.Contains("/level?state=Start&car=1&mission=2&easy=0", server.Requests);
+			Assert.True(Game.Until(() => GameObject.Find("BackgroundRequest") == null, 3));
+
+			Menu();
+			MainMenuController m = Game.Find<MainMenuController>("menu_camera");
+			m.lac = server.Url + "menu";
+			Game.Until(() => m.mainMenu.active, 5);
+			Host.Click("main_facebook");
+			Assert.True(Game.Until(() => server.Count("action=Fasche") == 1, 10));
+		}
+	}
+}
