@@ -191,7 +191,7 @@ public static class WorldScene
 	static void Tutorial()
 	{
 		TutorialController t = Go("tutorial").AddComponent<TutorialController>();
-		t.tutorialBox = new[] { GuiTex("tut_page1", 0.5f, 0.5f, 400, 200), GuiTex("tut_page2", 0.5f, 0.5f, 400, 200) };
+		t.tutorialBox = new[] { GuiTex("tut_page1", 0.5f, 0.5f, 400, 200, t.transform), GuiTex("tut_page2", 0.5f, 0.5f, 400, 200, t.transform) };
 		t.captions = new[] { "Hold the throttle button to drive.", "Park in the marked spot to pass a zone." }
 			.Select(c => new TutorialController.tutorialBoxCaption { PxArrange = new Vector2(-180, 80), English = c, German = "", French = "", Russian = "" }).ToArray();
 		t.captionFontLD = t.captionFontHD = BlankFont;

@@ -25,6 +25,10 @@ public static class Game
 		com.belrevik.googleplayservices.InterstitialManager.free();
 		com.belrevik.googleplayservices.InterstitialManager.Loads = com.belrevik.googleplayservices.InterstitialManager.Opened = 0;
 		UnityEngine.Advertisements.Advertisement.ShowCount = 0;
+		com.belrevik.googleplayservices.AdConsentManager.RealLocationRequiresConsent = false;
+		com.belrevik.googleplayservices.AdConsentManager.Providers = "1|Example Ad Network|https://ads.example.org/privacy";
+		typeof(InterstitialManager).GetField("lastOpened", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
+		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		Debug.isDebugBuild = true;
 		SystemInfo.systemMemorySize = 1024;
 		Application.systemLanguage = SystemLanguage.English;

@@ -244,11 +244,11 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			buttons = drawing; labels = drawingLabels;
 			drawing = new List<KeyValuePair<string, Rect>>(); drawingLabels = new List<string>();
 			color = backgroundColor = Color.white; enabled = true;
 			GUILayout.Reset();
 		}
+		internal static void EndFrame() { buttons = drawing; labels = drawingLabels; }
 
 		public static bool Button(Rect position, string text)
 		{
