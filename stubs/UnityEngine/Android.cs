@@ -7,12 +7,10 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public readonly string javaClass;
 		public AndroidJavaObject(string className, params object[] args) { javaClass = className; }
-		public void Dispose() { }
-		public override string ToString() { return javaClass; }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

@@ -16,7 +16,6 @@ namespace UnityEngine
 		readonly int id = ++nextId;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -260,11 +259,8 @@ namespace UnityEngine
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		public Transform FindChild(string name) { return children.FirstOrDefault(c => c.name == name && !c.destroyed); }
-		public Transform Find(string name) { return FindChild(name); }
-		public int childCount { get { return children.Count; } }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 

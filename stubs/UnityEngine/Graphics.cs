@@ -158,7 +158,6 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public List<AnimationState> states = new List<AnimationState>();
 		float playingUntil = -1;
-		public string playingName;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public void AddClip(AnimationClip clip, string newName) { states.Add(new AnimationState { name = newName, clip = clip }); }
@@ -167,16 +166,15 @@ namespace UnityEngine
 		public bool Play()
 		{
 			AnimationState s = states.FirstOrDefault(x => x.clip == clip);
-			return clip != null && Start(s != null ? s.name : clip.name, clip, s != null ? s.speed : 1);
+			return clip != null && Start(clip, s != null ? s.speed : 1);
 		}
 		public bool Play(string animation)
 		{
 			AnimationState s = this[animation];
-			return s != null && Start(s.name, s.clip, s.speed);
+			return s != null && Start(s.clip, s.speed);
 		}
-		bool Start(string name, AnimationClip c, float speed)
+		bool Start(AnimationClip c, float speed)
 		{
-			playingName = name;
 			playingUntil = Time.time + c.length / Mathf.Max(speed, 0.001f);
 			return true;
 		}

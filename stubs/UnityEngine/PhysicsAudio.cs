@@ -5,15 +5,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum ForceMode { Force, Impulse }
+	public enum RigidbodyInterpolation { None, Interpolate }
 
 	[Flags]
 	public enum RigidbodyConstraints
 	{
 		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126
 	}
 
 	public class Rigidbody : Component
@@ -28,9 +27,7 @@ namespace UnityEngine
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			float m = mode == ForceMode.Acceleration || mode == ForceMode.VelocityChange ? 1 : mass;
-			float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.deltaTime : 1;
-			velocity += force / m * dt;
+			velocity += force / mass * (mode == ForceMode.Force ? Time.deltaTime : 1);
 		}
 	}
 
@@ -70,7 +67,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider { get; set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Vector3 relativeVelocity { get; set; }
 		public ContactPoint[] contacts { get; set; }
 		public Collision() { contacts = new ContactPoint[0]; }

@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float fixedDeltaTime { get { return deltaTime; } }
 		public static float timeScale = 1f;
 		public static float timeSinceLevelLoad { get; internal set; }
 		public static float realtimeSinceStartup { get; private set; }
@@ -31,7 +30,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
+	public enum ScreenOrientation { Unknown, Portrait, LandscapeLeft }
 
 	public static class Screen
 	{
@@ -40,7 +39,7 @@ namespace UnityEngine
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch
 	{
@@ -88,7 +87,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SystemLanguage { English, German, French, Russian, Spanish, Italian, Unknown }
+	public enum SystemLanguage { English, German, French, Russian, Unknown }
 
 	public static class SystemInfo
 	{
@@ -97,9 +96,8 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int level;
+		public static int level;
 		public static void SetQualityLevel(int index) { level = index; }
-		public static int GetQualityLevel() { return level; }
 	}
 
 	public static class Application
@@ -202,7 +200,6 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild = true;
 		public static void Log(object message) { EngineHost.Print("[log] " + message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineHost.Print("[warning] " + message); }
 		public static void LogError(object message) { EngineHost.Print("[error] " + message); }
 		public static void LogException(Exception exception) { EngineHost.Print("[exception] " + exception); }
