@@ -181,6 +181,8 @@ public class FrontEndTests
 		Host.Click("opt_back");
 		Assert.Equal(level, Application.loadedLevelName);
 		Assert.Equal(quality, Set.Quality);
+		Assert.True(Game.Until(() => Application.loadedLevelName == "mainmenu", 10));
+		Assert.Equal(sysMem == 1 ? 2 : 0, QualitySettings.level);
 	}
 
 	[Fact]

@@ -31,6 +31,7 @@ public static class Game
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 		Debug.isDebugBuild = true;
 		SystemInfo.systemMemorySize = 1024;
+		QualitySettings.level = 0;
 		Application.systemLanguage = SystemLanguage.English;
 	}
 

@@ -300,5 +300,7 @@ public class LevelTests
 		Assert.Equal(3, PlayerPrefs.GetInt("FirstStart"));
 		Assert.False(cam.switchToStatic);
 		Assert.Equal(0f, Level.Car.rigidbody.drag);
+		Host.Frame();
+		Assert.Same(Level.Car.FindChild("camTarget"), cam.camTarget);
 	}
 }
