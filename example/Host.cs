@@ -42,11 +42,17 @@ public static class Host
 	{
 		Vector2? p = Find(name);
 		if (p == null) { Console.WriteLine("[host] nothing named '" + name + "' to click"); return false; }
-		Input.PressMouse(p.Value);
-		Frame();
-		Input.ReleaseMouse(p.Value);
-		Frame();
+		ClickAt(p.Value);
 		return true;
+	}
+
+	/// <summary>The mouse goes down there for a frame, then up for the next.</summary>
+	public static void ClickAt(Vector2 p)
+	{
+		Input.PressMouse(p);
+		Frame();
+		Input.ReleaseMouse(p);
+		Frame();
 	}
 
 	/// <summary>Holds a touch on the element, moving it by (dx, dy) a frame, then lifts it.</summary>

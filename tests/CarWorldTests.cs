@@ -19,6 +19,12 @@ public class CarWorldTests
 		return level;
 	}
 
+	/// <summary>Holds a touch still on that HUD button until the touches are changed.</summary>
+	static void Press(string button)
+	{
+		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>(button).GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+	}
+
 	/// <summary>Holds a touch at p for that many frames, moving it by delta each frame, then lifts it.</summary>
 	static void Hold(Vector2 p, int frames, Vector2 delta)
 	{
@@ -71,7 +77,7 @@ public class CarWorldTests
 	{
 		Start(2);
 		Assert.True(Host.Touch("hud_right", 0.5f));
-		Input.touches = new[] { new Touch(3, Game.Find<GUITexture>("hud_left").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_left");
 		Host.Frame();
 		Assert.Equal(-1f, Control.steering);
 	}
@@ -84,14 +90,14 @@ public class CarWorldTests
 		Host.Touch("hud_throttle", 1.5f);
 		Assert.Equal(2, Drive.gear);
 		Assert.True(Drive.velo > 2);
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_reverse").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_reverse");
 		Host.Frame(); Host.Frame();
 		Assert.Equal(1f, Control.brake);
 		Assert.Equal(2, Drive.gear);
 		Host.Wait(2);
 		Assert.Equal(0, Drive.gear);
 		Assert.True(Level.Car.rigidbody.velocity.z < -1);
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_throttle").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_throttle");
 		Host.Frame(); Host.Frame();
 		Assert.Equal(1f, Control.brake);
 		Assert.Equal(0, Drive.gear);
@@ -117,10 +123,7 @@ public class CarWorldTests
 	public void HiddenControlsTakeNoInput()
 	{
 		Set.InputHud = 0;
-		PlayerPrefs.SetInt("FirstStart", 9);
-		GlobalInit.GameState.setRankRESET();
-		GlobalInit.GameState.LoadCar = 1;
-		Game.Start("world_Compact");
+		Level.Load(1, 1, true);
 		Host.Wait(0.5f);
 		Assert.Equal(0f, Game.Find<GUITexture>("hud_throttle").color.a);
 		Host.Touch("hud_throttle", 1);
@@ -174,7 +177,7 @@ public class CarWorldTests
 		Start(0);
 		GameObject brake = GameObject.Find("brake_lights"), reverse = GameObject.Find("reverse_lights");
 		wsCarGlow glow = Game.Find<wsCarGlow>("brake_glow");
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_brake").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_brake");
 		Host.Frame(); Host.Frame();
 		Assert.True(brake.renderer.enabled);
 		Assert.Equal(1f, glow.Intensity.wanted);
@@ -183,7 +186,7 @@ public class CarWorldTests
 		Assert.False(brake.renderer.enabled);
 		Assert.Equal(0f, glow.Intensity.wanted);
 		Cam.topView = true;
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_brake").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_brake");
 		Host.Frame(); Host.Frame();
 		Assert.True(brake.renderer.enabled);
 		Assert.Equal(0f, glow.Intensity.wanted);
@@ -196,17 +199,17 @@ public class CarWorldTests
 	{
 		Start(2);
 		Transform body = Level.Car.FindChild("Body");
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_throttle").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_throttle");
 		Host.Wait(1);
 		Assert.True(Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x) < -1);
 		Assert.Equal(3000f, Drive.shiftUpRPM);
 		Assert.True(Level.Car.GetComponent<CarBehavior>().overrideThrottle < 1);
 		Host.Wait(1);
 		float pulled = Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x);
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_brake").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_brake");
 		Host.Wait(0.2f);
 		Assert.True(Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x) > pulled + 2);
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_left").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_left");
 		Host.Wait(2.4f);
 		Assert.False(Game.Find<AudioSource>("snd_blink_on").isPlaying);
 		Host.Wait(0.2f);
@@ -238,7 +241,7 @@ public class CarWorldTests
 		Host.Wait(0.5f);
 		Assert.True(idle.isPlaying && throttle.isPlaying);
 		float quiet = throttle.volume, low = throttle.pitch;
-		Input.touches = new[] { new Touch(4, Game.Find<GUITexture>("hud_throttle").GetScreenRect().center, TouchPhase.Stationary, Vector2.zero) };
+		Press("hud_throttle");
 		Host.Wait(1);
 		Assert.True(throttle.volume > quiet && throttle.pitch > low);
 		Assert.True(Level.Car.GetComponent<AerodynamicResistance>().dragForce > 0);
@@ -254,8 +257,7 @@ public class CarWorldTests
 	[Fact]
 	public void TheStartingEngineSoundPlaysOnceAndGoes()
 	{
-		PlayerPrefs.SetInt("FirstStart", 9);
-		Game.Start("world_Compact");
+		Level.Load(1, 1, true);
 		Host.Frame();
 		Assert.True(Game.Find<AudioSource>("engine_start").isPlaying);
 		Host.Wait(1.5f);
@@ -307,8 +309,7 @@ public class CarWorldTests
 	[Fact]
 	public void RampsCycleBetweenTheirEnds()
 	{
-		PlayerPrefs.SetInt("FirstStart", 9);
-		Game.Start("world_Compact");
+		Level.Load(1, 1, true);
 		Transform lift = GameObject.Find("lift_ramp").transform, seesaw = GameObject.Find("seesaw_ramp").transform;
 		Host.Wait(1.6f);
 		Assert.Equal(10f, seesaw.localRotation.eulerAngles.x, 1);
@@ -325,11 +326,8 @@ public class CarWorldTests
 	[InlineData(0)]
 	public void TheEnvironmentPlaysItsTrackAndLoopsWhenMusicIsOn(int music)
 	{
-		PlayerPrefs.SetInt("FirstStart", 9);
-		GlobalInit.GameState.setRankRESET();
-		GlobalInit.Setting.Sound = 1;
+		Level.Load(1, 1, true);
 		GlobalInit.Setting.Music = music;
-		Game.Start("world_Compact");
 		Host.Frame();
 		GameObject environment = GameObject.Find("environment");
 		Assert.Equal(music == 1, environment != null && environment.audio.isPlaying && environment.audio.loop);

@@ -194,10 +194,10 @@ public class FrontEndTests
 		Host.Click("opt_controlsize");
 		Assert.True(Game.Until(() => m.controlMenu.active, 5));
 		Rect buttons = Game.Find<GUITexture>("size_buttons").GetScreenRect(), wheel = Game.Find<GUITexture>("size_wheel").GetScreenRect();
-		ClickAt(new Vector2(buttons.x + buttons.width - 5, buttons.center.y));
-		ClickAt(new Vector2(buttons.x + buttons.width - 5, buttons.center.y));
-		ClickAt(new Vector2(buttons.center.x, buttons.center.y));
-		ClickAt(new Vector2(wheel.x + 5, wheel.center.y));
+		Host.ClickAt(new Vector2(buttons.x + buttons.width - 5, buttons.center.y));
+		Host.ClickAt(new Vector2(buttons.x + buttons.width - 5, buttons.center.y));
+		Host.ClickAt(new Vector2(buttons.center.x, buttons.center.y));
+		Host.ClickAt(new Vector2(wheel.x + 5, wheel.center.y));
 		Assert.Equal(2, Set.ControlButtonSize);
 		Assert.Equal(-1, Set.ControlWheelSize);
 		Assert.Equal("+2", Game.Find<GUIText>("size_buttons_text").text);
@@ -207,12 +207,6 @@ public class FrontEndTests
 		Assert.Equal(124, Game.Find<GUITexture>("hud_throttle").pixelInset.width);
 	}
 
-	static void ClickAt(Vector2 p)
-	{
-		Input.PressMouse(p); Host.Frame();
-		Input.ReleaseMouse(p); Host.Frame();
-	}
-
 	[Fact]
 	public void CarSelectionWrapsNamesTheCarsAndStartsOnlyOpenOnes()
 	{
@@ -220,7 +214,7 @@ public class FrontEndTests
 		Host.Click("main_start");
 		Assert.True(Game.Until(() => m.carSelectionMenu.active && m.carSelectionMenu.back.clickable, 5));
 		Host.Wait(0.5f);
-		Assert.Equal("0/72", m.carSelectionMenu.rankBase.GetComponentInChildrenText());
+		Assert.Equal("0/72", Level.Hud("car_rank"));
 		Host.Click("car_next");
 		Host.Wait(0.6f);
 		Assert.Equal("Elegant", m.carSelectionMenu.carName.guiText.text);
@@ -276,13 +270,5 @@ public class FrontEndTests
 		Host.Click("mis_previous");
 		Host.Wait(0.5f);
 		Assert.Equal("1", Game.Find<GUIText>("mission_A_num").text);
-	}
-}
-
-static class HudText
-{
-	public static string GetComponentInChildrenText(this HudElement h)
-	{
-		return h.transform.Cast<Transform>().Select(t => t.GetComponent<GUIText>()).First(t => t != null).text;
 	}
 }

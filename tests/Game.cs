@@ -57,6 +57,14 @@ public static class Level
 	/// <summary>Starts world_[car] at that mission, past the first-start tutorial, and waits out the countdown.</summary>
 	public static LevelController Start(int car, int mission, bool easy, int quality = 1)
 	{
+		LevelController level = Load(car, mission, easy, quality);
+		Game.Until(() => level.levelHasStarted, 10);
+		return level;
+	}
+
+	/// <summary>Loads world_[car] at that mission, past the first-start tutorial; no frame runs yet.</summary>
+	public static LevelController Load(int car, int mission, bool easy, int quality = 1)
+	{
 		if (!PlayerPrefs.HasKey("FirstStart")) PlayerPrefs.SetInt("FirstStart", 9);
 		if (!PlayerPrefs.HasKey("Rank_Compact_1_E")) GlobalInit.GameState.setRankRESET();
 		GlobalInit.Setting.Sound = GlobalInit.Setting.Music = 1;
@@ -65,9 +73,7 @@ public static class Level
 		GlobalInit.GameState.LoadMission = mission;
 		GlobalInit.GameState.LoadAsEasy = easy ? 1 : 0;
 		Game.Start("world_" + GlobalInit.CarStates[car - 1].Name);
-		LevelController level = Game.Find<LevelController>("_logic");
-		Game.Until(() => level.levelHasStarted, 10);
-		return level;
+		return Game.Find<LevelController>("_logic");
 	}
 
 	public static Transform Car { get { return GameObject.Find("Car").transform; } }

@@ -12,11 +12,7 @@ public class LevelTests
 	[Fact]
 	public void OnlyTheChosenMissionIsSetUpAndTheHudFollowsTheCountdown()
 	{
-		PlayerPrefs.SetInt("FirstStart", 9);
-		GS.setRankRESET();
-		GS.LoadCar = 1; GS.LoadMission = 2; GS.LoadAsEasy = 0;
-		Game.Start("world_Compact");
-		LevelController level = Logic;
+		LevelController level = Level.Load(1, 2, false);
 		Host.Wait(1.5f);
 		Assert.True(Game.Find<GUITexture>("counter_2").enabled);
 		Assert.False(level.levelHasStarted);

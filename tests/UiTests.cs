@@ -97,7 +97,8 @@ public class UiTests
 			Assert.Equal(200, ad.displayTex.texture.width);
 			Assert.Equal(new Rect(-93, ad.ReferenceField.pixelInset.y - 49, 93, 47).ToString(), ad.displayTex.pixelInset.ToString());
 			Vector2 p = ad.displayTex.GetScreenRect().center;
-			for (int i = 0; i < 2; i++) { Input.PressMouse(p); Host.Frame(); Input.ReleaseMouse(p); Host.Frame(); }
+			Host.ClickAt(p);
+			Host.ClickAt(p);
 			Assert.Single(EngineHost.OpenedUrls);
 			Assert.Contains("play.google.com", EngineHost.OpenedUrls[0]);
 			Assert.True(Game.Until(() => server.Count("action=AdImage") == 1, 10));
@@ -137,11 +138,7 @@ public class UiTests
 		{
 			server.Answer("/level", "ok");
 			server.Answer("/menu", "ok");
-			PlayerPrefs.SetInt("FirstStart", 9);
-			GlobalInit.GameState.setRankRESET();
-			GlobalInit.GameState.LoadCar = 1; GlobalInit.GameState.LoadMission = 2; GlobalInit.GameState.LoadAsEasy = 0;
-			Game.Start("world_Compact");
-			LevelController level = Game.Find<LevelController>("_logic");
+			LevelController level = Level.Load(1, 2, false);
 			level.lga = server.Url + "level";
 			Game.Until(() => level.levelHasStarted, 5);
 			Input.ReleaseKey(KeyCode.Escape);
