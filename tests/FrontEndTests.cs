@@ -210,15 +210,18 @@ public class FrontEndTests
 	[Fact]
 	public void CarSelectionWrapsNamesTheCarsAndStartsOnlyOpenOnes()
 	{
+		// A perfect win of Compact's first easy mission: 3 stars toward Elegant's lock.
+		GS.setRankRESET();
+		GS.setRank("Compact", 1, 4, true);
 		MainMenuController m = Menu();
 		Host.Click("main_start");
 		Assert.True(Game.Until(() => m.carSelectionMenu.active && m.carSelectionMenu.back.clickable, 5));
 		Host.Wait(0.5f);
-		Assert.Equal("0/72", Level.Hud("car_rank"));
+		Assert.Equal("3/72", Level.Hud("car_rank"));
 		Host.Click("car_next");
 		Host.Wait(0.6f);
 		Assert.Equal("Elegant", m.carSelectionMenu.carName.guiText.text);
-		Assert.Equal("Locked (0/8)", m.carSelectionMenu.start.guiText.text);
+		Assert.Equal("Locked (3/8)", m.carSelectionMenu.start.guiText.text);
 		Host.Click("car_start");
 		Host.Wait(1);
 		Assert.False(m.difficultyMenu.active);

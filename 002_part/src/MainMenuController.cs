@@ -1129,10 +1129,10 @@ public class MainMenuController : MonoBehaviour
         }
         else if (!commingSoonState)
         {
-            readStats(selCar, carIndex);
+            readStats(GlobalInit.CarStates[carIndex - 1].Name, carIndex - 1);
             carSelectionMenu.start.SwitchAltCaption(1);
-            // Locked cars show earned stars against the required count, appended to the alternate
-            // caption.
+            // Locked cars show the stars earned with the car before them, which unlock them, against
+            // the required count, appended to the alternate caption.
             carSelectionMenu.start.guiText.text += "(" + (carsEasyRank + carsNormalRank) + "/" + GlobalInit.CarStates[csIndex - 1].requiredStars + ")";
             if (carSelectionMenu.rankBase.visible)
                 carSelectionMenu.rankBase.blend(false);
