@@ -196,7 +196,7 @@ public static class FrontScenes
 		title.SubPath = "Menu"; title.FontName = "title"; title.AdoptToSize = UiTextBuilder.AdoptSizeMode.LdMdHd;
 		title.guiText.text = "CAR PARKING";
 
-		GUITexture splash = GuiTex("menu_splash", 0.5f, 0.5f, 1024, 512);
+		GUITexture splash = GuiTex("menu_splash", 0.5f, 0, 1024, 512);
 		splash.gameObject.AddComponent<TexToFit>();
 		splash.gameObject.AddComponent<UiFade>().DestroyCompletely = true;
 		GUITexture hint = GuiTex("menu_hint", 0.1f, 0.9f, 8, 8);
@@ -213,10 +213,12 @@ public static class FrontScenes
 		System.IO.Directory.CreateDirectory(dir);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "ad.txt"), "promo.png");
 		System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "promo.png"), Png(512, 256));
-		wsSuperAd ad = Go("menu_superad").AddComponent<wsSuperAd>();
+		// A child of the More button, so that the image placed at the button flies in with it.
+		wsSuperAd ad = Go("menu_superad", m.mainMenu.More.transform).AddComponent<wsSuperAd>();
 		ad.ReferenceField = m.mainMenu.More;
 		ad.ca = new System.Uri(System.IO.Path.Combine(dir, "ad.txt")).AbsoluteUri;
 		ad.caa = new System.Uri(dir).AbsoluteUri + "/";
+		ad.cla = m.lac = GameScenes.Stats;
 	}
 
 	/// <summary>The header of a PNG image of that size; the stand-in reads no pixels.</summary>

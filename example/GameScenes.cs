@@ -3,6 +3,9 @@ using UnityEngine;
 /// <summary>The game's scenes in build order; the logo scene first.</summary>
 public static class GameScenes
 {
+	/// <summary>The analytics url that the scenes give the level, the menu and the promotion image; empty sends nothing.</summary>
+	public static string Stats = string.Empty;
+
 	public static void Register()
 	{
 		EngineHost.AddScene("logo", FrontScenes.Logo);

@@ -84,6 +84,8 @@ public static class Host
 			Rect r = e.GetScreenRect();
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] {0} {1} at ({2:F0}, {3:F0})", t != null ? "text" : "texture", t != null ? "'" + t.text.Replace("\n", " / ") + "'" : e.name, r.center.x, r.center.y));
 		}
+		foreach (wsCarGlow g in UnityEngine.Object.FindObjectsOfType<wsCarGlow>())
+			if (g.renderer.enabled) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] glow {0} intensity {1:F2}", g.name, g.Intensity.current));
 		foreach (string l in GUI.LastLabels) Console.WriteLine("[screen] label '" + l.Trim().Replace("\n", " / ") + "'");
 		foreach (var b in GUI.LastButtons) Console.WriteLine("[screen] button '" + b.Key + "'");
 	}

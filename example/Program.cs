@@ -11,6 +11,8 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		bool ads = args.Length > 0 && args[0] == "ads";
+		for (int i = 0; i + 1 < args.Length; i++)
+			if (args[i] == "--stats") GameScenes.Stats = args[i + 1];
 		// Settings and progress last from one run to the next, in a folder of the example's own.
 		Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, ads ? "data-ads" : "data");
 		if (ads) AdScenes.Register(); else GameScenes.Register();

@@ -26,13 +26,14 @@ public static class WorldScene
 
 		GameObject logic = Go("_logic");
 		LevelController level = logic.AddComponent<LevelController>();
+		level.lga = GameScenes.Stats;
 		level.Missions = new LevelController.MissionProps { topEasyGroup = Go("missions_easy"), topNormalGroup = Go("missions_normal") };
 		level.Missions.Easy = Enumerable.Range(0, car.MissionEasyConditions.Length)
 			.Select(i => new LevelController.MissionProps.EasyProp { Name = "Easy " + (i + 1), Group = Mission(level.Missions.topEasyGroup.transform, carIndex, i, true) }).ToArray();
 		level.Missions.Normal = Enumerable.Range(0, car.MissionConditions.Length)
 			.Select(i => new LevelController.MissionProps.NormalProp { Name = "Normal " + (i + 1), Group = Mission(level.Missions.topNormalGroup.transform, carIndex, i, false) }).ToArray();
 
-		level.StartCounter = new[] { GuiTex("counter_cover", 0.5f, 0.5f, 800, 480), GuiTex("counter_3", 0.5f, 0.5f, 245, 165), GuiTex("counter_2", 0.5f, 0.5f, 245, 165), GuiTex("counter_1", 0.5f, 0.5f, 245, 165) };
+		level.StartCounter = new[] { GuiTex("counter_cover", 0, 0, 800, 480), GuiTex("counter_3", 0.5f, 0.5f, 245, 165), GuiTex("counter_2", 0.5f, 0.5f, 245, 165), GuiTex("counter_1", 0.5f, 0.5f, 245, 165) };
 		level.PauseDialog = new LevelController.PauseDialogProps
 		{
 			Head = Button("pause_head", 0.5f, 0.8f, "Pause"), Continue = Button("pause_continue", 0.5f, 0.6f, "Continue"),
@@ -207,7 +208,7 @@ public static class WorldScene
 		rank.Perfect = GuiTex("rank_perfect", 0.5f, 0.65f, 8, 8);
 		Anim(rank.Perfect.gameObject, 0.5f);
 		rank.PerfectEffect = GuiTex("rank_perfect_fx", 0.5f, 0.5f, 8, 8);
-		rank.UnlockCar = GuiTex("rank_unlock", 0.5f, 0.1f, 8, 8);
+		rank.UnlockCar = GuiTex("rank_unlock", 0.5f, 0, 8, 8);
 		Anim(rank.UnlockCar.gameObject, 1f);
 		rank.StarLD = Tex("star_ld", 64, 64); rank.StarHD = Tex("star_hd", 138, 138);
 		rank.PerfectLD = Tex("perfect_ld", 128, 64); rank.PerfectHD = Tex("perfect_hd", 275, 138);
@@ -272,8 +273,8 @@ public static class WorldScene
 		behavior.CameraStats = new CarBehavior.CameraStat { distance = 7, height = 3, pitch = -1.5f, fov = 45, topViewHeight = 10, topViewFov = 55 };
 		behavior.lightFx = new CarBehavior.LightFx
 		{
-			brakeLights = Mesh("brake_lights", car.transform).gameObject, brakeGlow = new[] { Glow("brake_glow", car.transform) },
-			reverseLights = Mesh("reverse_lights", car.transform).gameObject, reverseGlow = new[] { Glow("reverse_glow", car.transform) },
+			brakeLights = Mesh("brake_lights", car.transform).gameObject, brakeGlow = new[] { Glow("brake_glow", car.transform, 180) },
+			reverseLights = Mesh("reverse_lights", car.transform).gameObject, reverseGlow = new[] { Glow("reverse_glow", car.transform, 180) },
 			blinkerLeft = Mesh("blinker_left", car.transform).gameObject, blinkerLeftGlow = new[] { Glow("blinker_left_glow", car.transform) },
 			blinkerRight = Mesh("blinker_right", car.transform).gameObject, blinkerRightGlow = new[] { Glow("blinker_right_glow", car.transform) },
 			shadow = Mesh("car_shadow", car.transform).gameObject, shadowAlign = true, blinkThreshold = 0.6f, minTimeBeforeBlink = 2.5f,
@@ -293,9 +294,11 @@ public static class WorldScene
 		return new CarSoundController.CarAudio { source = Sound(name, car.transform, 1, false, loop), volume = volume, pitch = pitch };
 	}
 
-	static wsCarGlow Glow(string name, Transform car)
+	/// <summary>A glow facing the way it shines: the rear ones (yaw 180) toward a camera behind the car.</summary>
+	static wsCarGlow Glow(string name, Transform car, float yaw = 0)
 	{
 		wsCarGlow g = Mesh(name, car).gameObject.AddComponent<wsCarGlow>();
+		g.transform.localRotation = Quaternion.Euler(0, yaw, 0);
 		g.Intensity = new wsCarGlow.IntensityParam { changeType = wsCarGlow.IntensityParam.Type.Fade };
 		g.AutoDisabling = new wsCarGlow.AutoDisablingParam { DisableType = wsCarGlow.AutoDisablingParam.Type.Fade };
 		g.Zoom = new wsCarGlow.Zooming();
@@ -352,6 +355,8 @@ public static class WorldScene
 		NpcController npcControl = npc.AddComponent<NpcController>();
 		npcControl.ApplyMats = new[] { Mesh("npc_body", npc.transform) };
 		npcControl.BecomeStatic = new[] { npcControl.ApplyMats[0].gameObject };
+		// Solid, so that driving into it costs a life; on the body, which stays when the car turns static.
+		Box(npcControl.BecomeStatic[0], new Vector3(1.8f, 1.4f, 4), false);
 		foreach (string q in new[] { "npc_lo", "npc_hi" })
 		{
 			EngineHost.AddResource("Materials/" + q, Mat(q));
@@ -360,6 +365,7 @@ public static class WorldScene
 
 		GameObject parked = Go("npc_parked", null, -6, 0, 20);
 		Mesh("Body", parked.transform);
+		Box(parked, new Vector3(1.8f, 1.4f, 4), false);
 		NpcStaticController stat = parked.AddComponent<NpcStaticController>();
 		stat.BodyMatLow = Mat("npc_body_lo"); stat.BodyMatMedium = Mat("npc_body_md"); stat.BodyMatHigh = Mat("npc_body_hi"); stat.HighColor = Tex("npc_color");
 		stat.wheels = new NpcStaticController.mWheels

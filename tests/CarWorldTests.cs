@@ -181,6 +181,8 @@ public class CarWorldTests
 		Host.Frame(); Host.Frame();
 		Assert.True(brake.renderer.enabled);
 		Assert.Equal(1f, glow.Intensity.wanted);
+		// The rear glow faces the camera behind the car.
+		Assert.True(Game.Until(() => glow.renderer.enabled && glow.Intensity.current > 0.5f, 2));
 		Input.touches = new Touch[0];
 		Host.Frame(); Host.Frame();
 		Assert.False(brake.renderer.enabled);
@@ -246,7 +248,7 @@ public class CarWorldTests
 		Assert.True(throttle.volume > quiet && throttle.pitch > low);
 		Assert.True(Level.Car.GetComponent<AerodynamicResistance>().dragForce > 0);
 		Input.touches = new Touch[0];
-		Wall.At(Level.Car.position.z + 2);
+		Level.Car.position = GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3);
 		Level.Car.rigidbody.velocity = new Vector3(0, 0, 12);
 		Host.Frame();
 		Assert.True(Game.Find<AudioSource>("snd_crash_fast").isPlaying);

@@ -14,6 +14,7 @@ public static class Game
 		EngineHost.Reset();
 		EngineHost.Print = s => { };
 		Contacts.Reset();
+		GameScenes.Stats = string.Empty;
 		Screen.width = 800; Screen.height = 480;
 		Time.timeScale = 1;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "parking-tests", Guid.NewGuid().ToString("N"));
@@ -92,18 +93,6 @@ public static class Level
 	public static void Drive(params float[] stops)
 	{
 		foreach (float z in stops) { Teleport(z); Host.Wait(0.2f); }
-	}
-}
-
-public static class Wall
-{
-	/// <summary>A solid box on the default layer, which costs the car a life when hit.</summary>
-	public static GameObject At(float z)
-	{
-		GameObject wall = new GameObject("wall");
-		wall.transform.position = new Vector3(0, 0, z);
-		wall.AddComponent<BoxCollider>().size = new Vector3(4, 2, 0.5f);
-		return wall;
 	}
 }
 

@@ -111,19 +111,23 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void OtherCollisionsCostALifeWithImmunityForHalfASecondMore()
+	public void CrashingIntoACarCostsALifeWithImmunityForHalfASecondMoreUntilNoneAreLeft()
 	{
 		LevelController level = Level.Start(1, 1, false);
-		Wall.At(3);
-		Level.Teleport(1.5f);
-		Host.Frame();
+		Vector3 parked = GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3);
+		Level.Car.position = parked; Host.Frame();
 		Assert.Equal(2, level.lifes);
 		Level.Teleport(0); Host.Frame();
-		Level.Teleport(1.5f); Host.Frame();
+		Level.Car.position = parked; Host.Frame();
 		Assert.Equal(2, level.lifes);
 		Level.Teleport(0); Host.Wait(1.6f);
-		Level.Teleport(1.5f); Host.Frame();
+		Level.Car.position = parked; Host.Frame();
 		Assert.Equal(1, level.lifes);
+		Level.Teleport(0); Host.Wait(1.6f);
+		Level.Car.position = parked;
+		Assert.True(Game.Until(() => level.FinishFailed.active, 3));
+		Host.Wait(1);
+		Assert.Equal("No lives left.\n", Level.Hud("hud_reason"));
 	}
 
 	[Fact]

@@ -136,21 +136,18 @@ public class UiTests
 	{
 		using (Server server = new Server())
 		{
-			server.Answer("/level", "ok");
-			server.Answer("/menu", "ok");
-			LevelController level = Level.Load(1, 2, false);
-			level.lga = server.Url + "level";
-			Game.Until(() => level.levelHasStarted, 5);
+			server.Answer("/stats", "ok");
+			GameScenes.Stats = server.Url + "stats";
+			LevelController level = Level.Start(1, 2, false);
 			Input.ReleaseKey(KeyCode.Escape);
 			Host.Frame();
 			Host.Click("pause_exit");
 			Assert.True(Game.Until(() => server.Count("state=Cancel") == 1, 10));
-			Assert.Contains("/level?state=Start&car=1&mission=2&easy=0", server.Requests);
+			Assert.Contains("/stats?state=Start&car=1&mission=2&easy=0", server.Requests);
 			Assert.True(Game.Until(() => GameObject.Find("BackgroundRequest") == null, 3));
 
 			Menu();
 			MainMenuController m = Game.Find<MainMenuController>("menu_camera");
-			m.lac = server.Url + "menu";
 			Game.Until(() => m.mainMenu.active, 5);
 			Host.Click("main_facebook");
 			Assert.True(Game.Until(() => server.Count("action=Fasche") == 1, 10));
