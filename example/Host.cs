@@ -3,10 +3,12 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Java = com.belrevik.googleplayservices;
 
 /// <summary>
 /// Reads the input commands, one a line, and plays them into the running scenes:
-/// wait SECONDS, click NAME, touch NAME SECONDS [DX DY], key Escape, tilt X, show, quit.
+/// wait SECONDS, click NAME, touch NAME SECONDS [DX DY], key Escape, tilt X, app pause|resume, show,
+/// quit. NAME may also be a point X,Y in screen pixels (y up).
 /// </summary>
 public static class Host
 {
@@ -31,6 +33,9 @@ public static class Host
 	/// </summary>
 	public static Vector2? Find(string name)
 	{
+		string[] xy = name.Split(',');
+		float x, y;
+		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return new Vector2(x, y);
 		GUIElement e = EngineHost.FindGuiElement(name);
 		if (e != null) return e.GetScreenRect().center;
 		foreach (var b in GUI.LastButtons)
@@ -82,12 +87,18 @@ public static class Host
 		{
 			GUIText t = e as GUIText;
 			Rect r = e.GetScreenRect();
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] {0} {1} at ({2:F0}, {3:F0})", t != null ? "text" : "texture", t != null ? "'" + t.text.Replace("\n", " / ") + "'" : e.name, r.center.x, r.center.y));
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] {0} {1} at ({2:F0}, {3:F0})", t != null ? "text" : "texture", t != null ? "'" + t.text.Replace("\n", " / ") + "'" : string.Format(CultureInfo.InvariantCulture, "{0} {1:F0}x{2:F0}", e.name, r.width, r.height), r.center.x, r.center.y));
 		}
 		foreach (wsCarGlow g in UnityEngine.Object.FindObjectsOfType<wsCarGlow>())
 			if (g.renderer.enabled) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] glow {0} intensity {1:F2}", g.name, g.Intensity.current));
+		if (Java.BannerManager.Showing) Console.WriteLine("[screen] banner " + Java.BannerManager.Size + " " + (BannerManager.BannerPlacement)Java.BannerManager.Placement + (Java.BannerManager.Paused ? " (paused)" : ""));
+		if (Java.AppManager.ImmersiveMode) Console.WriteLine("[screen] immersive mode on");
+		foreach (AudioSource s in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+			if (s.isPlaying) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] sound {0} volume {1:F2} pitch {2:F2}{3}", s.name, s.volume, s.pitch, s.mute ? " (muted)" : ""));
 		foreach (string l in GUI.LastLabels) Console.WriteLine("[screen] label '" + l.Trim().Replace("\n", " / ") + "'");
 		foreach (var b in GUI.LastButtons) Console.WriteLine("[screen] button '" + b.Key + "'");
+		foreach (GUI.Drawn d in GUI.LastTextures)
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[screen] drawn {0} {1:F0}x{2:F0} at ({3:F0}, {4:F0}) turned {5:F0}", d.name, d.rect.width, d.rect.height, d.rect.center.x, Screen.height - d.rect.center.y, d.turn));
 	}
 
 	public static void Run(TextReader input)
@@ -105,6 +116,11 @@ public static class Host
 				case "touch": Touch(a[1], F(a[2]), a.Length > 4 ? F(a[3]) : 0, a.Length > 4 ? F(a[4]) : 0); break;
 				case "key": Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); Frame(); break;
 				case "tilt": Input.acceleration = new Vector3(F(a[1]), 0, 0); break;
+				case "app":
+					// Leaving the app shows the system bars again, as a device does.
+					if (a[1] == "pause") Java.AppManager.ImmersiveMode = false;
+					EngineHost.ApplicationPause(a[1] == "pause");
+					break;
 				case "show": Show(); break;
 				case "quit": return;
 				default: Console.WriteLine("[host] unknown command"); break;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -66,8 +67,19 @@ public static class Kit
 
 	public static MenuTextButton.CaptionProps.Alts Alt(string english)
 	{
-		return new MenuTextButton.CaptionProps.Alts { English = english, German = "", French = "", Russian = "" };
+		return new MenuTextButton.CaptionProps.Alts { English = english, German = De(english), French = "", Russian = "" };
 	}
+
+	/// <summary>The German captions that the example gives; the scripts show English for the rest.</summary>
+	static readonly Dictionary<string, string> German = new Dictionary<string, string>
+	{
+		{ "Start", "Starten" }, { "Options", "Optionen" }, { "Exit", "Beenden" }, { "Back", "Zurück" }, { "Locked ", "Gesperrt " },
+		{ "Easy", "Leicht" }, { "Restart", "Neustart" }, { "Mission failed", "Mission gescheitert" }, { "Mission complete", "Mission erfüllt" },
+		{ "No lives left.", "Keine Leben mehr." }, { "You lost a life.", "Du hast ein Leben verloren." }, { "Zone complete!", "Zone geschafft!" },
+		{ "Hold the throttle button to drive.", "Halte das Gaspedal, um zu fahren." },
+	};
+
+	public static string De(string english) { string de; return German.TryGetValue(english, out de) ? de : ""; }
 
 	/// <summary>A menu entry that flies in from the left; its captions are the alternatives.</summary>
 	public static MenuTextButton Button(string name, float x, float y, params string[] captions)

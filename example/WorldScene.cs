@@ -62,7 +62,7 @@ public static class WorldScene
 		};
 		level.outHUD.Lifes.attachedSound = Sound("hud_lifes_sound", null, 0.3f);
 		level.simLoad = Button("sim_load", 0.5f, 0.5f, "Loading...");
-		level.multiLangStrings = reasons.Select(r => new LevelController.multiLangString { usingName = r, English = r, German = "", French = "", Russian = "" }).ToArray();
+		level.multiLangStrings = reasons.Select(r => new LevelController.multiLangString { usingName = r, English = r, German = De(r), French = "", Russian = "" }).ToArray();
 		MobileCarController.TouchButton[] hud = new[] { Touch("hud_throttle", 0.9f, 0.2f), Touch("hud_brake", 0.74f, 0.15f), Touch("hud_reverse", 0.9f, 0.47f),
 			Touch("hud_left", 0.1f, 0.2f), Touch("hud_right", 0.26f, 0.2f), Touch("hud_camreset", 0.95f, 0.9f), Touch("hud_camtop", 0.85f, 0.9f) };
 		level.Car = EngineHost.Prefab(() => Car(car.Name, camControl, hud));
@@ -186,7 +186,7 @@ public static class WorldScene
 
 	static TutorialZone.tutorialBoxCaption Caption(string english)
 	{
-		return new TutorialZone.tutorialBoxCaption { PxArrange = new Vector2(-180, 80), English = english, German = "", French = "", Russian = "" };
+		return new TutorialZone.tutorialBoxCaption { PxArrange = new Vector2(-180, 80), English = english, German = De(english), French = "", Russian = "" };
 	}
 
 	static void Tutorial()
@@ -194,7 +194,7 @@ public static class WorldScene
 		TutorialController t = Go("tutorial").AddComponent<TutorialController>();
 		t.tutorialBox = new[] { GuiTex("tut_page1", 0.5f, 0.5f, 400, 200, t.transform), GuiTex("tut_page2", 0.5f, 0.5f, 400, 200, t.transform) };
 		t.captions = new[] { "Hold the throttle button to drive.", "Park in the marked spot to pass a zone." }
-			.Select(c => new TutorialController.tutorialBoxCaption { PxArrange = new Vector2(-180, 80), English = c, German = "", French = "", Russian = "" }).ToArray();
+			.Select(c => new TutorialController.tutorialBoxCaption { PxArrange = new Vector2(-180, 80), English = c, German = De(c), French = "", Russian = "" }).ToArray();
 		t.captionFontLD = t.captionFontHD = BlankFont;
 	}
 

@@ -89,9 +89,9 @@ public class AdPluginTests
 		Assert.Equal(2, JavaBanner.Prepared);
 		banner.enabled = false;
 		Assert.False(JavaBanner.Showing);
-		banner.gameObject.SendMessage("OnApplicationPause", true);
+		EngineHost.ApplicationPause(true);
 		Assert.True(JavaBanner.Paused);
-		banner.gameObject.SendMessage("OnApplicationPause", false);
+		EngineHost.ApplicationPause(false);
 		Assert.False(JavaBanner.Paused);
 		banner.BackgroundColor = new Color(1, 0.5f, 0);
 		banner.Placement = BannerManager.BannerPlacement.OverlayOnTopLeft;
@@ -173,7 +173,7 @@ public class AdPluginTests
 		ImmersiveMode mode = UnityEngine.Object.FindObjectsOfType<ImmersiveMode>()[0];
 		mode.enabled = false;
 		Assert.False(com.belrevik.googleplayservices.AppManager.ImmersiveMode);
-		mode.gameObject.SendMessage("OnApplicationPause", false);
+		EngineHost.ApplicationPause(false);
 		Assert.True(com.belrevik.googleplayservices.AppManager.ImmersiveMode);
 	}
 

@@ -151,6 +151,7 @@ public class LevelTests
 		LevelController level = Level.Start(1, 1, false);
 		Assert.True(Game.Until(() => level.FinishFailed.active, 80));
 		Assert.Equal(3, level.lifes);
+		Application.systemLanguage = SystemLanguage.German;
 		Host.Click("failed_restart");
 		Assert.Equal("world_Compact", Application.loadedLevelName);
 		Assert.NotSame(level, Logic);
@@ -159,7 +160,7 @@ public class LevelTests
 		level.lifes = 0;
 		Assert.True(Game.Until(() => level.FinishFailed.active, 3));
 		Host.Wait(1);
-		Assert.Equal("No lives left.\n", Level.Hud("hud_reason"));
+		Assert.Equal("Keine Leben mehr.\n", Level.Hud("hud_reason"));
 		Host.Click("failed_exit");
 		Assert.Equal("loader_mm", Application.loadedLevelName);
 	}

@@ -234,19 +234,26 @@ namespace UnityEngine
 		static List<KeyValuePair<string, Rect>> drawing = new List<KeyValuePair<string, Rect>>();
 		static List<KeyValuePair<string, Rect>> buttons = new List<KeyValuePair<string, Rect>>();
 		static List<string> labels = new List<string>(), drawingLabels = new List<string>();
+		static List<Drawn> textures = new List<Drawn>(), drawingTextures = new List<Drawn>();
+
+		/// <summary>A texture drawn by name, its rect (y down) and the GUI matrix's turn in degrees.</summary>
+		public struct Drawn { public string name; public Rect rect; public float turn; }
 
 		/// <summary>Buttons (label, rect with y down) drawn in the last finished OnGUI pass.</summary>
 		public static IList<KeyValuePair<string, Rect>> LastButtons { get { return buttons; } }
 		/// <summary>Label texts drawn in the last finished OnGUI pass.</summary>
 		public static IList<string> LastLabels { get { return labels; } }
+		/// <summary>Textures drawn in the last finished OnGUI pass.</summary>
+		public static IList<Drawn> LastTextures { get { return textures; } }
 
 		internal static void BeginFrame()
 		{
 			drawing = new List<KeyValuePair<string, Rect>>(); drawingLabels = new List<string>();
-			color = backgroundColor = Color.white; enabled = true;
+			drawingTextures = new List<Drawn>();
+			color = backgroundColor = Color.white; enabled = true; matrix = Matrix4x4.identity;
 			GUILayout.Reset();
 		}
-		internal static void EndFrame() { buttons = drawing; labels = drawingLabels; }
+		internal static void EndFrame() { buttons = drawing; labels = drawingLabels; textures = drawingTextures; }
 
 		public static bool Button(Rect position, string text)
 		{
@@ -255,7 +262,10 @@ namespace UnityEngine
 			return enabled && Input.GetMouseButtonDown(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
 		}
 		public static void Label(Rect position, string text) { drawingLabels.Add(text); }
-		public static void DrawTexture(Rect position, Texture image) { }
+		public static void DrawTexture(Rect position, Texture image)
+		{
+			drawingTextures.Add(new Drawn { name = image != null ? image.name : "", rect = position, turn = matrix.angle });
+		}
 	}
 
 	public static class GUILayout
@@ -295,6 +305,6 @@ namespace UnityEngine
 
 	public static class GUIUtility
 	{
-		public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { }
+		public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { GUI.matrix.angle += angle; }
 	}
 }

@@ -217,7 +217,8 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		// Only kept and handed back; the stand-in draws nothing.
+		// Kept and handed back; of a GUI matrix only its turn (degrees) is kept, for the host's print.
+		internal float angle;
 		public static Matrix4x4 identity { get { return new Matrix4x4(); } }
 	}
 
