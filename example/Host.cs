@@ -63,6 +63,16 @@ public static class Host
 	/// <summary>Holds a touch on the element, moving it by (dx, dy) a frame, then lifts it.</summary>
 	public static bool Touch(string name, float seconds, float dx = 0, float dy = 0)
 	{
+		if (!Hold(name, seconds, dx, dy)) return false;
+		Lift();
+		return true;
+	}
+
+	static Vector2? held;
+
+	/// <summary>Holds a touch on the element for that long, moving it by (dx, dy) a frame; Lift ends it.</summary>
+	public static bool Hold(string name, float seconds, float dx = 0, float dy = 0)
+	{
 		Vector2? p = Find(name);
 		if (p == null) { Console.WriteLine("[host] nothing named '" + name + "' to touch"); return false; }
 		Vector2 pos = p.Value, delta = new Vector2(dx, dy);
@@ -75,10 +85,18 @@ public static class Host
 			Input.touches = new[] { new UnityEngine.Touch(1, pos, delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved, delta) };
 			Frame();
 		}
-		Input.touches = new[] { new UnityEngine.Touch(1, pos, TouchPhase.Ended, Vector2.zero) };
+		held = pos;
+		return true;
+	}
+
+	/// <summary>Lifts the held touch, if any: it ends in one frame.</summary>
+	public static void Lift()
+	{
+		if (held == null) return;
+		Input.touches = new[] { new UnityEngine.Touch(1, held.Value, TouchPhase.Ended, Vector2.zero) };
+		held = null;
 		Frame();
 		Input.touches = new UnityEngine.Touch[0];
-		return true;
 	}
 
 	public static void Show()
@@ -109,11 +127,13 @@ public static class Host
 			string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (a.Length == 0 || a[0].StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
+			// A touch stays down for a show right after it, so that the screen shows it held.
+			if (a[0] != "show") Lift();
 			switch (a[0])
 			{
 				case "wait": Wait(F(a[1])); break;
 				case "click": Click(a[1]); break;
-				case "touch": Touch(a[1], F(a[2]), a.Length > 4 ? F(a[3]) : 0, a.Length > 4 ? F(a[4]) : 0); break;
+				case "touch": Hold(a[1], F(a[2]), a.Length > 4 ? F(a[3]) : 0, a.Length > 4 ? F(a[4]) : 0); break;
 				case "key": Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1])); Frame(); break;
 				case "tilt": Input.acceleration = new Vector3(F(a[1]), 0, 0); break;
 				case "app":

@@ -79,7 +79,7 @@ public static class WorldScene
 		switch (index)
 		{
 			case 0:
-				// The sample input stops the car here: 2.6 s of throttle, then the brake.
+				// The sample input stops the car here: 2.15 s of throttle, then the brake.
 				DriveThru(group.transform, 1, 5, false);
 				Parking(group.transform, 2, 10.12f);
 				break;
@@ -269,6 +269,7 @@ public static class WorldScene
 		behavior.throttleProcessing = true;
 		behavior.shiftUpOne = 3000; behavior.shiftUpTwo = 4200;
 		behavior.accelGearOne = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.6f));
+		behavior.accelGearTwo = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.8f));
 		behavior.BlinkerSounds = true;
 		behavior.CameraStats = new CarBehavior.CameraStat { distance = 7, height = 3, pitch = -1.5f, fov = 45, topViewHeight = 10, topViewFov = 55 };
 		behavior.lightFx = new CarBehavior.LightFx
@@ -279,7 +280,7 @@ public static class WorldScene
 			blinkerRight = Mesh("blinker_right", car.transform).gameObject, blinkerRightGlow = new[] { Glow("blinker_right_glow", car.transform) },
 			shadow = Mesh("car_shadow", car.transform).gameObject, shadowAlign = true, blinkThreshold = 0.6f, minTimeBeforeBlink = 2.5f,
 		};
-		behavior.skidSmoke = new CarBehavior.SkidSmoke { RearLeft = Go("skid_left", car.transform).AddComponent<ParticleSystem>(), RearRight = Go("skid_right", car.transform).AddComponent<ParticleSystem>() };
+		behavior.skidSmoke = new CarBehavior.SkidSmoke { RearLeft = Go("skid_left", car.transform).AddComponent<ParticleSystem>(), RearRight = Go("skid_right", car.transform).AddComponent<ParticleSystem>(), minSlipTime = 0.3f };
 		behavior.exhaustSmoke = new CarBehavior.ExhaustSmoke { PsIdle = Go("exhaust_idle", car.transform).AddComponent<ParticleSystem>(), PsDrive = Go("exhaust_drive", car.transform).AddComponent<ParticleSystem>(), shotAtRpm = 3000 };
 
 		car.AddComponent<AerodynamicResistance>();

@@ -88,12 +88,12 @@ public class CarWorldTests
 		Start(0);
 		Assert.Equal(1, Drive.gear);
 		Host.Touch("hud_throttle", 1.5f);
-		Assert.Equal(2, Drive.gear);
+		Assert.True(Drive.gear >= 2);
 		Assert.True(Drive.velo > 2);
 		Press("hud_reverse");
 		Host.Frame(); Host.Frame();
 		Assert.Equal(1f, Control.brake);
-		Assert.Equal(2, Drive.gear);
+		Assert.True(Drive.gear >= 2);
 		Host.Wait(2);
 		Assert.Equal(0, Drive.gear);
 		Assert.True(Level.Car.rigidbody.velocity.z < -1);
@@ -201,11 +201,18 @@ public class CarWorldTests
 	{
 		Start(2);
 		Transform body = Level.Car.FindChild("Body");
+		CarBehavior behavior = Level.Car.GetComponent<CarBehavior>();
 		Press("hud_throttle");
-		Host.Wait(1);
-		Assert.True(Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x) < -1);
+		Host.Wait(0.3f);
+		Assert.Equal(2, Drive.gear);
 		Assert.Equal(3000f, Drive.shiftUpRPM);
-		Assert.True(Level.Car.GetComponent<CarBehavior>().overrideThrottle < 1);
+		Assert.True(behavior.overrideThrottle < 1);
+		Host.Wait(0.7f);
+		Assert.True(Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x) < -1);
+		// Past the first shift point the gearbox is in gear 3, which takes the second one and curve.
+		Assert.Equal(3, Drive.gear);
+		Assert.Equal(4200f, Drive.shiftUpRPM);
+		Assert.True(behavior.overrideThrottle < 1);
 		Host.Wait(1);
 		float pulled = Mathf.DeltaAngle(0, body.localRotation.eulerAngles.x);
 		Press("hud_brake");
@@ -232,6 +239,14 @@ public class CarWorldTests
 		Start(0, quality);
 		Assert.Equal(smoke, GameObject.Find("skid_left") != null);
 		Assert.Equal(smoke, GameObject.Find("exhaust_drive") != null);
+		if (!smoke) return;
+		// Sliding rear wheels smoke once the slide lasts longer than minSlipTime.
+		Level.Car.rigidbody.velocity = new Vector3(0, 0, 12);
+		Press("hud_brake");
+		Host.Frame();
+		Assert.False(Game.Find<ParticleSystem>("skid_left").enableEmission);
+		Host.Wait(0.5f);
+		Assert.True(Game.Find<ParticleSystem>("skid_left").enableEmission);
 	}
 
 	[Fact]
@@ -247,6 +262,12 @@ public class CarWorldTests
 		Host.Wait(1);
 		Assert.True(throttle.volume > quiet && throttle.pitch > low);
 		Assert.True(Level.Car.GetComponent<AerodynamicResistance>().dragForce > 0);
+		// A hard brake at speed: the rolling wheels sound the brake, their sliding the skid.
+		Level.Car.rigidbody.velocity = new Vector3(0, 0, 12);
+		Press("hud_brake");
+		Host.Frame(); Host.Frame();
+		Assert.True(Game.Find<AudioSource>("snd_brake").volume > 0);
+		Assert.True(Game.Find<AudioSource>("snd_skid").volume > 0.01f);
 		Input.touches = new Touch[0];
 		Level.Car.position = GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3);
 		Level.Car.rigidbody.velocity = new Vector3(0, 0, 12);

@@ -1,5 +1,6 @@
 // Stand-in of the third-party vehicle physics package (not a physics engine): a car controller
-// that reads its input every frame and a drivetrain that moves the body along its heading.
+// that reads its input every frame and a drivetrain that moves the body along its heading, with an
+// automatic gearbox in the forward gears and wheels that roll and slide.
 using System;
 using UnityEngine;
 
@@ -50,7 +51,10 @@ public class AxisCarController : CarController
 	}
 }
 
-/// <summary>Gear 0 is reverse, 1 neutral, 2 and up forward.</summary>
+/// <summary>
+/// Gear 0 is reverse, 1 neutral, 2 and up forward. Each forward gear covers its share of the top
+/// speed; it shifts up past shiftUpRPM and down when rpm falls low.
+/// </summary>
 public class Drivetrain : MonoBehaviour
 {
 	public int gear = 1, gearCount = 7;
@@ -76,12 +80,37 @@ public class Drivetrain : MonoBehaviour
 		speed = Math.Abs(speed) <= braking ? 0 : speed - Math.Sign(speed) * braking;
 		speed = Mathf.Clamp(speed, -maxSpeed * 0.5f, maxSpeed);
 		// Steering turns the heading more the faster the car rolls, up to 3 m/s.
-		float yaw = input.steering * steerDegreesPerSecond * dt * Mathf.Clamp(speed / 3f, -1, 1);
-		transform.rotation = Quaternion.AngleAxis(yaw, Vector3.up) * transform.rotation;
+		float turnRate = input.steering * steerDegreesPerSecond * Mathf.Clamp(speed / 3f, -1, 1);
+		transform.rotation = Quaternion.AngleAxis(turnRate * dt, Vector3.up) * transform.rotation;
 		body.velocity = transform.forward * speed;
 		velo = Math.Abs(speed);
-		rpm = Mathf.Lerp(rpm, minRPM + (maxRPM - minRPM) * Mathf.Max(throttle, velo / maxSpeed), dt * 4);
+		// In a forward gear rpm follows the speed within that gear's share of the top speed.
+		if (gear >= 2)
+		{
+			rpm = Mathf.Clamp(minRPM + (maxRPM - minRPM) * velo / (maxSpeed * (gear - 1) / (gearCount - 2)), minRPM, maxRPM);
+			if (rpm > shiftUpRPM && gear < gearCount - 1) gear++;
+			else if (rpm < minRPM * 2 && gear > 2) gear--;
+		}
+		else rpm = Mathf.Lerp(rpm, minRPM + (maxRPM - minRPM) * Mathf.Max(throttle, velo / maxSpeed), dt * 4);
 		torque = throttle * maxTorque;
+		Roll(speed, Math.Abs(speed * turnRate * Mathf.Deg2Rad));
+	}
+
+	// A wheel rolls at the ground's speed. The brake holds it back to half of that at full pedal and
+	// the handbrake locks the rear ones: the tire slides the difference. Steered hard at speed, the
+	// tires also slide sideways by the pull beyond their grip (the brakes' deceleration).
+	void Roll(float speed, float sidePull)
+	{
+		Axles axles = GetComponent<Axles>();
+		if (axles == null) return;
+		float side = Mathf.Max(0, sidePull - brakeDeceleration);
+		foreach (Wheel w in axles.allWheels)
+		{
+			bool rear = w == axles.rearAxle.leftWheel || w == axles.rearAxle.rightWheel;
+			float held = Mathf.Clamp01(input.brake * 0.5f + (rear ? input.handbrake : 0));
+			w.wheelTireVelo = speed * (1 - held);
+			w.slipVelo = Math.Abs(speed) * held + side;
+		}
 	}
 }
 
