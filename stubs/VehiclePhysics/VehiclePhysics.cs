@@ -62,10 +62,12 @@ public class Drivetrain : MonoBehaviour
 	public float throttle, torque, maxTorque = 200, velo;
 	public float acceleration = 4, brakeDeceleration = 12, maxSpeed = 14, steerDegreesPerSecond = 70;
 	CarController input;
+	Axles axles;
 
 	void Start()
 	{
 		input = GetComponent<CarController>();
+		axles = GetComponent<Axles>();
 	}
 
 	void FixedUpdate()
@@ -101,7 +103,6 @@ public class Drivetrain : MonoBehaviour
 	// tires also slide sideways by the pull beyond their grip (the brakes' deceleration).
 	void Roll(float speed, float sidePull)
 	{
-		Axles axles = GetComponent<Axles>();
 		if (axles == null) return;
 		float side = Mathf.Max(0, sidePull - brakeDeceleration);
 		foreach (Wheel w in axles.allWheels)
