@@ -269,7 +269,7 @@ public class CarWorldTests
 		Assert.True(Game.Find<AudioSource>("snd_brake").volume > 0);
 		Assert.True(Game.Find<AudioSource>("snd_skid").volume > 0.01f);
 		Input.touches = new Touch[0];
-		Level.Car.position = GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3);
+		Level.Car.position = Level.IntoParkedCar;
 		Level.Car.rigidbody.velocity = new Vector3(0, 0, 12);
 		Host.Frame();
 		Assert.True(Game.Find<AudioSource>("snd_crash_fast").isPlaying);

@@ -79,6 +79,9 @@ public static class Level
 
 	public static Transform Car { get { return GameObject.Find("Car").transform; } }
 
+	/// <summary>A point where the car overlaps the parked NPC car, just short of its centre.</summary>
+	public static Vector3 IntoParkedCar { get { return GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3); } }
+
 	/// <summary>Puts the car at that point of the track, heading on and standing still.</summary>
 	public static void Teleport(float z, float heading = 0)
 	{

@@ -114,7 +114,7 @@ public class LevelTests
 	public void CrashingIntoACarCostsALifeWithImmunityForHalfASecondMoreUntilNoneAreLeft()
 	{
 		LevelController level = Level.Start(1, 1, false);
-		Vector3 parked = GameObject.Find("npc_parked").transform.position + new Vector3(0, 0, -3);
+		Vector3 parked = Level.IntoParkedCar;
 		Level.Car.position = parked; Host.Frame();
 		Assert.Equal(2, level.lifes);
 		Level.Teleport(0); Host.Frame();
