@@ -180,7 +180,8 @@ public static class FrontScenes
 			EngineHost.AddResource("UI/Menu/background" + mode, Tex("background" + mode, 8, 8));
 			EngineHost.AddResource("UI/Menu/title" + mode, new Font { name = "title" + mode });
 		}
-		EngineHost.AddResource("UI/Menu/flag_LD_EN", Tex("flag_LD_EN", 32, 20));
+		foreach (string language in new[] { "_EN", "_DE" })
+			EngineHost.AddResource("UI/Menu/flag_LD" + language, Tex("flag_LD" + language, 32, 20));
 		EngineHost.AddResource("UI/Global/fallback", Tex("fallback", 16, 16));
 
 		GameObject background = Go("menu_background");

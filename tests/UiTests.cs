@@ -31,13 +31,18 @@ public class UiTests
 	}
 
 	[Fact]
-	public void AMissingTextureFallsBack()
+	public void TheFlagFollowsTheLanguageAndAMissingTextureFallsBack()
 	{
 		Application.systemLanguage = SystemLanguage.German;
 		Menu();
-		GUITexture flag = Game.Find<GUITexture>("menu_flag");
-		Assert.Equal("fallback", flag.texture.name);
-		Assert.Equal(new Rect(0, 0, 16, 16).ToString(), flag.pixelInset.ToString());
+		Assert.Equal("flag_LD_DE", Game.Find<GUITexture>("menu_flag").texture.name);
+		GameObject missing = new GameObject("menu_missing", typeof(GUITexture));
+		missing.SetActive(false);
+		UiTextureBuilder builder = missing.AddComponent<UiTextureBuilder>();
+		builder.SubPath = "Menu"; builder.TexName = "missing"; builder.AnchorAt = UiTextureBuilder.Anchors.BottomLeft;
+		missing.SetActive(true);
+		Assert.Equal("fallback", missing.guiTexture.texture.name);
+		Assert.Equal(new Rect(0, 0, 16, 16).ToString(), missing.guiTexture.pixelInset.ToString());
 	}
 
 	[Fact]
