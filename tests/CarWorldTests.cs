@@ -278,13 +278,15 @@ public class CarWorldTests
 	}
 
 	[Fact]
-	public void TheStartingEngineSoundPlaysOnceAndGoes()
+	public void TheStartingEngineSoundPlaysOnceAndGivesWayToTheEngineEvenWithoutASplitBrakeSound()
 	{
-		Level.Load(1, 1, true);
+		Level.Load(1, 1, true).Car.transform.FindChild("Car").GetComponent<CarSoundController>().BrakeSplitFx.source = null;
 		Host.Frame();
 		Assert.True(Game.Find<AudioSource>("engine_start").isPlaying);
 		Host.Wait(1.5f);
 		Assert.Null(GameObject.Find("engine_start"));
+		Host.Frame();
+		Assert.True(Game.Find<AudioSource>("snd_idle").isPlaying);
 	}
 
 	[Theory]
@@ -334,6 +336,10 @@ public class CarWorldTests
 	{
 		Level.Load(1, 1, true);
 		Transform lift = GameObject.Find("lift_ramp").transform, seesaw = GameObject.Find("seesaw_ramp").transform;
+		// Under an offset parent the ramp still rises by its height from where it stands.
+		lift.parent = new GameObject("lift_base").transform;
+		lift.parent.position = new Vector3(0, 1, 0);
+		lift.position = new Vector3(30, 0, 0);
 		Host.Wait(1.6f);
 		Assert.Equal(10f, seesaw.localRotation.eulerAngles.x, 1);
 		Host.Wait(0.5f);
@@ -360,7 +366,8 @@ public class CarWorldTests
 	[Theory]
 	[InlineData(AudioEnvironment.BaseAudio.Mode.Playlist)]
 	[InlineData(AudioEnvironment.BaseAudio.Mode.Randomize)]
-	public void SeveralBaseTracksPlayInTurnOrAtRandomWithoutRepeating(AudioEnvironment.BaseAudio.Mode mode)
+	[InlineData(AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly)]
+	public void SeveralBaseTracksPlayInTurnOrAtRandomWithoutRepeatingOrLoopTheFirst(AudioEnvironment.BaseAudio.Mode mode)
 	{
 		GlobalInit.Setting.Sound = GlobalInit.Setting.Music = 1;
 		EngineHost.AddScene("audio", () =>
@@ -373,6 +380,8 @@ public class CarWorldTests
 		Host.Frame();
 		AudioSource track = GameObject.Find("environment").audio;
 		string[] played = Enumerable.Range(0, 6).Select(i => { string n = track.clip.name; Host.Wait(0.5f); return n; }).ToArray();
+		Assert.Equal(mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly, track.loop && played.All(n => n == "a"));
+		if (mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly) return;
 		for (int i = 1; i < played.Length; i++) Assert.NotEqual(played[i - 1], played[i]);
 		if (mode == AudioEnvironment.BaseAudio.Mode.Playlist) Assert.Equal("a b c a b c", string.Join(" ", played));
 	}

@@ -73,7 +73,7 @@ public class FrontEndTests
 		Transform bucket = GameObject.Find("policy_bucket").transform;
 		string top = text.text;
 		float bucketY = bucket.position.y;
-		Assert.Equal(15, top.Split('\n').Length);
+		Assert.Equal(14, top.Split('\n').Length);
 		Host.Touch("base", 1, 0, 20);
 		Assert.NotEqual(top, text.text);
 		Assert.NotEqual(bucketY, bucket.position.y);
@@ -261,17 +261,24 @@ public class FrontEndTests
 	}
 
 	[Fact]
-	public void AMissionPageChangesOnlyWhenAWholePageExists()
+	public void AMissionPageChangesOnlyWhileItHoldsAMission()
 	{
-		MainMenuController m = Missions(false);
-		Host.Click("mis_next");
-		Host.Wait(0.5f);
-		Assert.Equal("7", Game.Find<GUIText>("mission_A_num").text);
-		Host.Click("mis_next");
-		Host.Wait(0.5f);
-		Assert.Equal("7", Game.Find<GUIText>("mission_A_num").text);
-		Host.Click("mis_previous");
-		Host.Wait(0.5f);
-		Assert.Equal("1", Game.Find<GUIText>("mission_A_num").text);
+		// Eight missions: the second page holds missions 7 and 8, and there is no third.
+		MissionCondition[] missions = GlobalInit.CarStates[0].MissionConditions;
+		GlobalInit.CarStates[0].MissionConditions = missions.Take(8).ToArray();
+		try
+		{
+			MainMenuController m = Missions(false);
+			Host.Click("mis_next");
+			Host.Wait(0.5f);
+			Assert.Equal("7", Game.Find<GUIText>("mission_A_num").text);
+			Host.Click("mis_next");
+			Host.Wait(0.5f);
+			Assert.Equal("7", Game.Find<GUIText>("mission_A_num").text);
+			Host.Click("mis_previous");
+			Host.Wait(0.5f);
+			Assert.Equal("1", Game.Find<GUIText>("mission_A_num").text);
+		}
+		finally { GlobalInit.CarStates[0].MissionConditions = missions; }
 	}
 }

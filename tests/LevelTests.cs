@@ -66,6 +66,7 @@ public class LevelTests
 	{
 		LevelController level = Level.Start(1, 2, easy);
 		Assert.True(GameObject.Find("hint").renderer.enabled);
+		Assert.Equal("d_next", GameObject.Find("drivethru_2").transform.FindChild("decal").renderer.material.mainTexture.name);
 		Level.Teleport(16);
 		Host.Wait(0.3f);
 		Assert.Equal(1, level.zoneID);
@@ -135,6 +136,11 @@ public class LevelTests
 	{
 		LevelController level = Level.Start(1, 1, true);
 		Axles axles = Level.Car.GetComponent<Axles>();
+		// A wheelie, both front wheels up, is tolerated.
+		axles.frontAxle.leftWheel.onGroundDown = axles.frontAxle.rightWheel.onGroundDown = false;
+		Host.Wait(3.5f);
+		Assert.False(level.failByRamp);
+		axles.frontAxle.leftWheel.onGroundDown = axles.frontAxle.rightWheel.onGroundDown = true;
 		axles.rearAxle.leftWheel.onGroundDown = axles.rearAxle.rightWheel.onGroundDown = false;
 		Host.Wait(2.5f);
 		Assert.Equal(5, level.lifes);
@@ -269,8 +275,10 @@ public class LevelTests
 	[Fact]
 	public void TheFirstLevelShowsItsTutorialPagesUntilPassed()
 	{
-		PlayerPrefs.SetInt("FirstStart", 1);
-		LevelController level = Level.Start(1, 1, true);
+		// The very first start: no FirstStart stored yet.
+		LevelController level = Level.Load(1, 1, true);
+		PlayerPrefs.DeleteKey("FirstStart");
+		Game.Until(() => level.levelHasStarted, 10);
 		Host.Frame();
 		Assert.True(Game.Find<GUITexture>("tut_page1").enabled);
 		Assert.Equal(0f, Game.Find<GUITexture>("hud_throttle").color.a);
@@ -291,6 +299,12 @@ public class LevelTests
 		PlayerPrefs.SetInt("FirstStart", 2);
 		LevelController level = Level.Start(1, 2, true);
 		CameraController cam = Game.Find<CameraController>("camera");
+		// A camera switch zone passed earlier leaves the tutorial's fixed camera alone.
+		Level.Teleport(34);
+		Host.Frame(); Host.Frame();
+		Level.Teleport(0);
+		Host.Frame(); Host.Frame();
+		Assert.False(cam.switchToStatic);
 		Level.Teleport(4);
 		Host.Wait(1.2f);
 		Assert.True(cam.switchToStatic);

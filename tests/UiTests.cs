@@ -56,6 +56,11 @@ public class UiTests
 		Assert.Equal(new Rect(-24, -24, 48, 48).ToString(), Game.Find<GUITexture>("menu_hint").pixelInset.ToString());
 		Assert.Equal(48f, Game.Find<GUITexture>("menu_ad_banner").pixelInset.height);
 		Assert.Equal("Ad-Size in width*height: 800px X 48px", Game.Find<GUIText>("adInfo").text);
+		// A button of the same font in its own colour leaves the others' colour as it is.
+		Kit.Button("menu_red", 0.5f, 0.5f, "Red").fonts.CustomColor = Color.red;
+		Host.Frame();
+		Assert.Equal(Color.red, Game.Find<GUIText>("menu_red").material.color);
+		Assert.Equal(1f, Game.Find<GUIText>("main_start").material.color.g);
 	}
 
 	[Fact]
@@ -79,6 +84,17 @@ public class UiTests
 		Host.Wait(1);
 		Assert.True(s.FinalPos);
 		Assert.Equal(0.5f, slide.position.x, 2);
+		// A local slide under a parent at x 0.2 ends where the element stood, then removes itself.
+		Transform parent = new GameObject("slide_parent").transform;
+		parent.position = new Vector3(0.2f, 0, 0);
+		UiShwubble local = new GameObject("slide_local").AddComponent<UiShwubble>();
+		local.transform.parent = parent;
+		local.transform.position = new Vector3(0.7f, 0.5f, 0);
+		local.AnimateLocal = local.DestroyOnTarget = true;
+		local.AutomaticStart = false;
+		Host.Wait(1.2f);
+		Assert.Equal(0.7f, local.transform.position.x, 3);
+		Assert.Null(GameObject.Find("slide_local").GetComponent<UiShwubble>());
 	}
 
 	[Fact]
@@ -114,16 +130,19 @@ public class UiTests
 		}
 	}
 
-	[Fact]
-	public void AFailedFetchIsRetriedAfterSixSeconds()
+	[Theory]
+	[InlineData("missing.txt", "/missing.txt")]
+	[InlineData("ad.txt", "/missing.png")]
+	public void AFailedFetchOfTheTextOrTheImageIsRetriedAfterSixSeconds(string text, string failing)
 	{
 		using (Server server = new Server())
 		{
-			wsSuperAd ad = Start(server.Url + "missing.txt", server);
-			Assert.True(Game.Until(() => server.Count("/missing.txt") == 1, 10));
+			server.Answer("/ad.txt", "missing.png");
+			wsSuperAd ad = Start(server.Url + text, server);
+			Assert.True(Game.Until(() => server.Count(failing) == 1, 10));
 			Host.Wait(5);
-			Assert.Equal(1, server.Count("/missing.txt"));
-			Assert.True(Game.Until(() => server.Count("/missing.txt") == 2, 3));
+			Assert.Equal(1, server.Count(failing));
+			Assert.True(Game.Until(() => server.Count(failing) == 2, 3));
 			Assert.Null(ad.displayTex);
 		}
 	}

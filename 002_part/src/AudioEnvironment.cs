@@ -231,11 +231,11 @@ public class AudioEnvironment : MonoBehaviour
 			myBase.clip = baseAudio.clips[0];
 			myBase.priority = baseAudio.priority;
 			myBase.volume = baseAudio.volume;
-			// Evaluates to clips.Length <= 1, so only a single clip loops on its own; several
+			// A single clip, or the first clip in FirstAsLoopOnly mode, loops on its own; several
 			// clips are switched by coroutines.
-			myBase.loop = true ? baseAudio.clips.Length <= 1 : false;
+			myBase.loop = true ? baseAudio.clips.Length <= 1 || baseAudio.mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly : false;
 			
-			if (baseAudio.clips.Length == 1)
+			if (baseAudio.clips.Length == 1 || baseAudio.mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly)
 			{
 				// Starts at a random point between 5% and 95% of the samples. Example: 44100
 				// samples gives a start between 2205 and 41895.

@@ -343,7 +343,6 @@ public class CarBehavior : MonoBehaviour {
 		// Counts as failing when any two wheels are off the ground, except the front pair alone;
 		// both fronts lifted (a wheelie) is tolerated.
 		if (!axles.frontAxle.leftWheel.onGroundDown && (
-			!axles.frontAxle.rightWheel.onGroundDown || 
 			!axles.rearAxle.leftWheel.onGroundDown || 
 			!axles.rearAxle.rightWheel.onGroundDown
 		) ||

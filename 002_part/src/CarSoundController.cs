@@ -55,8 +55,9 @@ public class CarSoundController : MonoBehaviour {
 		loudIdleMinVolume = Mathf.Clamp01(loudIdleMinVolume);
 		
 		// Split brake sound starts silent; FixedUpdate raises it only while braking after being
-		// charged.
-		BrakeSplitFx.source.volume = 0f;
+		// charged. It is optional, as in FixedUpdate.
+		if (BrakeSplitFx.source != null)
+			BrakeSplitFx.source.volume = 0f;
 		
 		// Usable only with all three blinker sources and a CarBehavior on the same object.
 		blinkerAudioIsUsable = blinker.On != null && blinker.Off != null && blinker.Loop != null && GetComponent<CarBehavior>() != null;
@@ -82,7 +83,8 @@ public class CarSoundController : MonoBehaviour {
 		Idle.source.Play();
 		Transmission.source.Play();
 		Brake.source.Play();
-		BrakeSplitFx.source.Play();
+		if (BrakeSplitFx.source != null)
+			BrakeSplitFx.source.Play();
 		if (Skid.source != null)
 			Skid.source.Play();
 	}

@@ -71,8 +71,7 @@ public class DriveThruZone : MonoBehaviour {
 				}
 			}
 
-			// The "wrong" check runs after "next" and also matches currentID + 1, so that zone
-			// ends with the wrong texture and tint.
+			// Zones after the next one show the wrong texture and tint.
 			if (!passed) {
 				if (currentID + 1 == id) {
 					if (decalTex.mainTexture != parkZoneDecal.texNext) {
@@ -81,7 +80,7 @@ public class DriveThruZone : MonoBehaviour {
 					}
 				}
 				
-				if (currentID < id) {
+				if (currentID + 1 < id) {
 					if (decalTex.mainTexture != parkZoneDecal.texWrong) {
 						decalTex.mainTexture = parkZoneDecal.texWrong;
 						renderer.material.SetColor("_TintColor", wrongColor);

@@ -21,8 +21,7 @@ public class LiftRampController : MonoBehaviour {
     void Start()
     {
         Element = transform;
-        // Start and end come from the world position, while the travel coroutines write
-        // localPosition, so the two agree only when the object has no offset parent.
+        // Start and end are world positions, as the travel coroutines move the world position.
         StartVector = transform.position;
         EndVector = transform.position + Vector3.up * Height;
         StartCoroutine(Delay());
@@ -36,7 +35,7 @@ public class LiftRampController : MonoBehaviour {
 
     public IEnumerator TravelToEnd(Transform transform, Vector3 position, float timeToMove)
     {
-        var currentPos = transform.localPosition;
+        var currentPos = transform.position;
         var t = 0f;
         while (t < 1)
         {
@@ -45,7 +44,7 @@ public class LiftRampController : MonoBehaviour {
             // jumps straight to the target.
             t += Time.deltaTime / timeToMove;
             // Lerp clamps t to 1, so overshooting on the last frame lands exactly on the target.
-            transform.localPosition = Vector3.Lerp(currentPos, position, t);
+            transform.position = Vector3.Lerp(currentPos, position, t);
             yield return new WaitForEndOfFrame();
         }
         StartCoroutine(WaitAtEndPosition());
@@ -61,12 +60,12 @@ public class LiftRampController : MonoBehaviour {
    {
        // Lerps from wherever the ramp is now, so the downward trip starts from the reached top
        // position.
-       var currentPos = transform.localPosition;
+       var currentPos = transform.position;
        var t = 0f;
        while (t < 1)
        {
            t += Time.deltaTime / timeToMove;
-           transform.localPosition = Vector3.Lerp(currentPos, position, t);
+           transform.position = Vector3.Lerp(currentPos, position, t);
            yield return new WaitForEndOfFrame();
        }
        StartCoroutine(WaitAtStartPosition());

@@ -1086,10 +1086,10 @@ public class MainMenuController : MonoBehaviour
         int hPageIndex = pageIndex;
         int getMaxLength = easyMode ? GlobalInit.CarStates[csIndex - 1].MissionEasyConditions.Length : GlobalInit.CarStates[csIndex - 1].MissionConditions.Length;
 
-        // The target page is clamped to 0..100 and taken only if the whole page fits, e.g. 14
-        // missions allow pages 0 and 1 (12 missions), and page 2 is refused because 18 > 14.
+        // The target page is clamped to 0..100 and taken if it holds at least one mission, e.g. 14
+        // missions allow pages 0 to 2 (missions 13 and 14 on page 2), and page 3 is refused.
         int selPageIndex =  1 + Mathf.Clamp(pageIndex + f, 0, 100);
-        if (selPageIndex * 6 <= getMaxLength)
+        if ((selPageIndex - 1) * 6 < getMaxLength)
         { pageIndex = selPageIndex - 1; }
         else
         { pageIndex = pageIndex; }

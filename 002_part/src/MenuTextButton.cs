@@ -146,7 +146,9 @@ public class MenuTextButton : MonoBehaviour
 		}
 		
 		// Farbe gilt sowohl für den Standard-HD-Font als auch für den Standard-LD-Font
-		button.material.color = fonts.CustomColor;
+		// Each button colours its own copy of the font material; a missing caption stays red.
+		button.material = new Material(button.material);
+		button.material.color = (caption.alts.Length > 0) ? fonts.CustomColor : Color.red;
 		button.pixelOffset = Vector2.zero;	// pixelOffset wird im Start vom Pausemenü ggf. gesetzt
 
 

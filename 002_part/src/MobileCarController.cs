@@ -228,8 +228,8 @@ public class MobileCarController : CarController {
 						wheelTempAngle = tempAngle;
 					}
 				}
-				// Touch ended, check id, maybe we are no longer holding the wheel
-				if (touch.phase == TouchPhase.Ended) {
+				// Touch ended or cancelled, check id, maybe we are no longer holding the wheel
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
 					if (touch.fingerId == wheelTouchId) {
 						wheelBeingHeld = false;
 						wheelTouchId = -1;

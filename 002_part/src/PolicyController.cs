@@ -144,7 +144,7 @@ public class PolicyController : MonoBehaviour
 		// Nur wenn eine Scrollung stattfindet
 		if (from != curFrom)
 		{
-			curText = msgCurrent(from, Mathf.Min(from+14, len));
+			curText = msgCurrent(from, Mathf.Min(from+14, len)-1);
 
 			curFrom = from;
 		}
@@ -170,8 +170,8 @@ public class PolicyController : MonoBehaviour
 	{
 		System.Text.StringBuilder newCaption = new System.Text.StringBuilder();
 		
-		// Both ends are inclusive, so the window holds up to 15 lines; ends is capped at the last
-		// array index.
+		// Both ends are inclusive, so the caller passes the last line of its 14-line window; ends
+		// is capped at the last array index.
 		for (int e= Mathf.Max(0,starts); e<=Mathf.Min(ends, msgSplitted.Length-1); e++)
 		{
 			newCaption.Append(msgSplitted[e]);

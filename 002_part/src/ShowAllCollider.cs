@@ -22,18 +22,19 @@ public class ShowAllCollider : MonoBehaviour
 	void OnDrawGizmos ()
 	{
 		
-		if ( showBoxCollider ) {
+		// The list is null until Start runs again, e.g. after the editor recompiles scripts.
+		if ( showBoxCollider && allBoxCollider != null ) {
 			
 			Gizmos.color = BoxColliderColor;
 			
 			foreach( BoxCollider b in allBoxCollider ) {
 				
 				// With no x/z offset, center.y raises the cube above the transform. Otherwise
-				// center is used as a world position.
+				// the whole center is added to the transform's position.
 				if ( b.center.x == 0 && b.center.z == 0 ) {
 					Gizmos.DrawCube(b.transform.position + (Vector3.up*b.center.y), b.size);
 				} else {
-					Gizmos.DrawCube(b.center, b.size);
+					Gizmos.DrawCube(b.transform.position + b.center, b.size);
 				}
 			}
 		}

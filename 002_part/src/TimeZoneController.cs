@@ -58,6 +58,7 @@ public class TimeZoneController : MonoBehaviour {
 				
 				if(!setSectorDeter)
 					levelControl.deterSectorTimer();
+				setSectorDeter = true;
 			}			
 		}
 		

@@ -62,7 +62,7 @@ public class TriggerCamSwitch : MonoBehaviour {
 	void Update () 
 	{
 		// switchToStatic is shared by all triggers, so only one trigger can take the camera at a
-		// time.
+		// time, and only the trigger that took it (isEnabled) gives it back.
 		if(status == Status.Entered && cameraConnected && lc.levelHasStarted && !cc.switchToStatic)
 		{
 		  	if(condition == Condition.NoConditions)
@@ -83,7 +83,7 @@ public class TriggerCamSwitch : MonoBehaviour {
 		}
 		else if(status == Status.Leaved || (condition == Condition.ByZone && zoneID < lc.zoneID))
 		{
-			if(cameraConnected && lc.levelHasStarted && cc.switchToStatic)
+			if(cameraConnected && lc.levelHasStarted && isEnabled)
 			{
 				cc.switchToStatic = isEnabled = false;
 				cc.applySettings(false);

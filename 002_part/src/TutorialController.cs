@@ -23,7 +23,7 @@ public class TutorialController : MonoBehaviour {
 	/// </summary>
 	void Start() {
 		if(!PlayerPrefs.HasKey("FirstStart")) PlayerPrefs.SetInt("FirstStart", 1);
-		else if(PlayerPrefs.GetInt("FirstStart") > 1) Destroy(gameObject);
+		if(PlayerPrefs.GetInt("FirstStart") > 1) Destroy(gameObject);
 		else {
 			lc = GameObject.Find("_logic").GetComponent<LevelController>();
 			hd = GlobalInit.Setting.IsHD;

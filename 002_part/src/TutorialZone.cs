@@ -29,12 +29,11 @@ public class TutorialZone : MonoBehaviour {
 		// The zone belongs to either easy or normal mode and removes itself in the other one.
 		if(isEasyTutorial && !valEasy) Destroy (gameObject);
 		else if(!isEasyTutorial && valEasy) Destroy (gameObject);
-
 		// Runs only for its linked mission and car. A FirstStart value above tutorialIndex means
 		// this tutorial was already seen.
-		if(GlobalInit.GameState.LoadMission == missionLink && GlobalInit.GameState.LoadCar == carLink) {
+		else if(GlobalInit.GameState.LoadMission == missionLink && GlobalInit.GameState.LoadCar == carLink) {
 			if(!PlayerPrefs.HasKey("FirstStart")) PlayerPrefs.SetInt("FirstStart", 1);
-			else if(PlayerPrefs.GetInt("FirstStart") > tutorialIndex) Destroy(gameObject);
+			if(PlayerPrefs.GetInt("FirstStart") > tutorialIndex) Destroy(gameObject);
 			else {
 				hd = GlobalInit.Setting.IsHD;
 				aText = new GameObject("attachedText").AddComponent<GUIText>();

@@ -31,6 +31,7 @@ public class UiFade : MonoBehaviour
 		
 		if ( GetComponent<GUIText>() == null && GetComponent<GUITexture>() == null ) {
 			Destroy (this);
+			return;
 		}
 		
 		

@@ -49,11 +49,12 @@ public class UiShwubble : MonoBehaviour
 		
 		if ( AnimateLocal ) {
 			// AnimateLocal shifts both ends by the parent's world position on that axis. For
-			// example, parent x 0.2 turns start 0.1 into 0.3. Without a parent the shift is 0.
+			// example, parent x 0.2 turns start 0.1 into 0.3. Without a parent the shift is 0. A
+			// target taken from the current position is already a world position.
 			float localCorrectPos = (AlongAxis == ShwubbleAxis.Horizontal)?((transform.transform.parent)?transform.transform.parent.position.x:0):((transform.transform.parent)?transform.transform.parent.position.y:0);
 			
 			StartPosition += localCorrectPos;
-			TargetPosition += localCorrectPos;
+			if ( !ActualPositionIsTarget ) TargetPosition += localCorrectPos;
 		}
 		
 		if ( AlongAxis == ShwubbleAxis.Horizontal ) {
@@ -154,6 +155,11 @@ public class UiShwubble : MonoBehaviour
 		// FinalPos is true only after a completed slide in. Each new request clears it.
 		FinalPos = toFinalPos;
 		isShwubbling = false;
+		
+		// Destroy on reaching the target?
+		if ( DestroyOnTarget && toFinalPos ) {
+			Destroy(this);
+		}
 	}
 	
 }

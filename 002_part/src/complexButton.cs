@@ -259,8 +259,8 @@ public class ComplexButton : MonoBehaviour {
 		}
 		
 		num.enabled = glow.enabled = rPerfect.enabled = rGold.enabled = rSilver.enabled = rBronze.enabled = false;
-		// Restores the neutral grey tint so the ranks show normally the next time call makes them
-		// visible.
-		rBronze.color = rPerfect.color = rGold.color = rSilver.color = Color.gray;
+		// Restores the neutral grey tint at the normal 0.5 alpha so the ranks show normally the
+		// next time call makes them visible.
+		rBronze.color = rPerfect.color = rGold.color = rSilver.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 	}
 }

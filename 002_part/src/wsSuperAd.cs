@@ -208,7 +208,7 @@ public class wsSuperAd : MonoBehaviour
                     WWW aTex = new WWW(caa + imgUrl);
                     yield return aTex;
 
-                    if (aTex.isDone)
+                    if (aTex.isDone && String.IsNullOrEmpty(aTex.error))
                     {
                         if (aTex.texture != null)
                         {
