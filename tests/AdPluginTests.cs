@@ -46,6 +46,8 @@ public class AdPluginTests
 	public void OutsideADebugBuildTheRealLocationDecidesAndNoConsentMeansAnImmediateCountdown()
 	{
 		Debug.isDebugBuild = false;
+		// Entered after the app has run a while: the countdown still counts from the scene's load.
+		Host.Wait(5);
 		Game.Start("consent");
 		Host.Frame();
 		Assert.Equal(0, JavaConsent.LastDebugLocation);
@@ -84,6 +86,7 @@ public class AdPluginTests
 		new GameObject("second").AddComponent<BannerAd>();
 		Host.Frame();
 		Assert.Null(GameObject.Find("second"));
+		Assert.True(JavaBanner.Showing);
 		Screen.orientation = ScreenOrientation.Portrait;
 		Host.Frame();
 		Assert.Equal(2, JavaBanner.Prepared);
@@ -135,6 +138,12 @@ public class AdPluginTests
 		ad.enabled = false;
 		ad.enabled = true;
 		Assert.Equal(loads + 2, JavaInterstitial.Loads);
+		// An opened ad is used up until the reload that its closing asks for.
+		InterstitialManager.OpenInterstitial();
+		Assert.Equal(2, JavaInterstitial.Opened);
+		Assert.False(InterstitialManager.IsReady);
+		Host.Frame();
+		Assert.True(InterstitialManager.IsReady);
 	}
 
 	[Fact]
@@ -169,6 +178,7 @@ public class AdPluginTests
 		Game.Start("consent");
 		Host.Frame();
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ImmersiveMode>());
+		Assert.True(com.belrevik.googleplayservices.AppManager.ImmersiveMode);
 		Assert.Equal(1, com.belrevik.googleplayservices.AppManager.Prepared);
 		ImmersiveMode mode = UnityEngine.Object.FindObjectsOfType<ImmersiveMode>()[0];
 		mode.enabled = false;

@@ -19,6 +19,7 @@ public class AdConsentExample : MonoBehaviour
     private bool startTheGame;
     private float startAt;
     private bool isDebugBuild;
+    private bool isDuplicate;
 
     void Awake()
     {
@@ -29,8 +30,9 @@ public class AdConsentExample : MonoBehaviour
         var others = FindObjectsOfType<AdConsentExample>();
         // Only the first instance requests consent; a duplicate destroys itself before asking
         // again.
-        if (others.Any(o => o != this))
+        if (others.Any(o => o != this && !o.isDuplicate))
         {
+            isDuplicate = true;
             Destroy(gameObject);
         }
         else
@@ -172,9 +174,8 @@ public class AdConsentExample : MonoBehaviour
 
         if (startTheGame)
         {
-            // Zero means no countdown yet; it is set from Time.time but compared with
-            // timeSinceLevelLoad, and both are the same only in the first scene loaded.
-            if (startAt == 0) startAt = Time.time + 20f;
+            // Zero means no countdown yet; it is set and compared in time since the scene loaded.
+            if (startAt == 0) startAt = Time.timeSinceLevelLoad + 20f;
             float secondsLeft = startAt - Time.timeSinceLevelLoad;
             GUILayout.Label(String.Format("\n\nThe game will start in {0} seconds..", Mathf.RoundToInt(secondsLeft)));
             if (info.HasConsented)

@@ -30,14 +30,16 @@ public class BannerAd : MonoBehaviour, BannerManager.IBannerAdListener
     protected bool hasMarshalledEventsWaiting = false;
 
     private string info = "Initializing banner..";
+    private bool isDuplicate;
 
     void Awake()
     {
         // Destroy duplicates
-        if (FindObjectsOfType<BannerAd>().Any(o => o != this))
+        if (FindObjectsOfType<BannerAd>().Any(o => o != this && !o.isDuplicate))
         {
             // Only the first banner component drives the shared static BannerManager; a duplicate
-            // would prepare it again.
+            // would prepare it again, and its OnEnable and OnDisable leave the banner alone.
+            isDuplicate = true;
             Destroy(gameObject);
         }
         else
@@ -87,6 +89,7 @@ public class BannerAd : MonoBehaviour, BannerManager.IBannerAdListener
 
     void OnEnable()
     {
+        if (isDuplicate) return;
         // Loading again on enable refreshes the ad after the component has been disabled.
         BannerManager.LoadAd();
         BannerManager.ShowBanner();
@@ -94,7 +97,7 @@ public class BannerAd : MonoBehaviour, BannerManager.IBannerAdListener
 
     void OnDisable()
     {
-        BannerManager.HideBanner();
+        if (!isDuplicate) BannerManager.HideBanner();
     }
 
     void OnApplicationPause(bool pauseStatus)

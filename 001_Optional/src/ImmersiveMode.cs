@@ -12,12 +12,15 @@ using System.Linq;
 public class ImmersiveMode : MonoBehaviour
 {
     public bool DoNotDestroy = true;
+    private bool isDuplicate;
 
     void Awake()
     {
-        // Destroy duplicates (e.g. when returning to the title scene)
-        if (FindObjectsOfType<ImmersiveMode>().Any(o => o != this))
+        // Destroy duplicates (e.g. when returning to the title scene); a duplicate's OnDisable
+        // leaves immersive mode alone.
+        if (FindObjectsOfType<ImmersiveMode>().Any(o => o != this && !o.isDuplicate))
         {
+            isDuplicate = true;
             Destroy(gameObject);
         }
         else
@@ -36,7 +39,7 @@ public class ImmersiveMode : MonoBehaviour
 
     void OnDisable()
     {
-        AppManager.SetImmersiveMode(false);
+        if (!isDuplicate) AppManager.SetImmersiveMode(false);
     }
 
     void OnApplicationPause(bool pauseState)

@@ -15,6 +15,7 @@ public class InterstitialAd : MonoBehaviour, InterstitialManager.IInterstitialAd
 	public int MinDelayBetweenInterstitials = 60;
 
 	private string info = "Initializing interstitial..";
+	private bool isDuplicate;
 
 	// Internal
 	protected bool hasMarshalledEventsWaiting;
@@ -22,7 +23,8 @@ public class InterstitialAd : MonoBehaviour, InterstitialManager.IInterstitialAd
 
 	private void Awake() {
 		// Destroy multiple instances (e.g. coming from additional scene loads)
-		if (FindObjectsOfType<InterstitialAd>().Any(o => o != this)) {
+		if (FindObjectsOfType<InterstitialAd>().Any(o => o != this && !o.isDuplicate)) {
+			isDuplicate = true;
 			Destroy(gameObject);
 			return;
 		}

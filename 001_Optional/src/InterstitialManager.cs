@@ -115,6 +115,8 @@ public static class InterstitialManager
         }
         public void onAdOpened()
         {
+            // An opened ad is used up; the next one must be loaded first.
+            isReady = false;
             if (host != null) host.OnAdShowingInterstitial();
         }
         public void onAdLeftApplication()
