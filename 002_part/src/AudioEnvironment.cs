@@ -240,7 +240,7 @@ public class AudioEnvironment : MonoBehaviour
 				// Starts at a random point between 5% and 95% of the samples. Example: 44100
 				// samples gives a start between 2205 and 41895.
 				float _jitter = baseAudio.JumpInRndSample ? Random.Range(Mathf.RoundToInt(baseAudio.clips[0].samples * 0.05f), Mathf.RoundToInt(baseAudio.clips[0].samples * 0.95f)) : 0;
-				myBase.audio.timeSamples = (int)_jitter;
+				myBase.timeSamples = (int)_jitter;
 				myBase.Play();
 				// With a single clip the mode is forced to FirstAsLoopOnly, whatever was set.
 				baseAudio.mode = AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly;

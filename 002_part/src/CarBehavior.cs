@@ -111,16 +111,16 @@ public class CarBehavior : MonoBehaviour {
 	void Start () {
 		// Picks the input source from CarDynamics; any controller type other than AxisInput falls
 		// back to MobileCarController.
-		if ( ( ( CarDynamics ) GetComponent<CarDynamics>() ).controller == controllerType.AxisInput )
-			carControl = GetComponent<AxisCarController>() as AxisCarController;
+		if (GetComponent<CarDynamics>().controller == controllerType.AxisInput)
+			carControl = GetComponent<AxisCarController>();
 		else
-			carControl = GetComponent<MobileCarController>() as MobileCarController;
+			carControl = GetComponent<MobileCarController>();
 
-		drivetrain = GetComponent<Drivetrain>() as Drivetrain;
-		body = transform.FindChild("Body").transform as Transform;
-		levelControl = GameObject.Find("_logic").GetComponent<LevelController>() as LevelController;
-		soundControl = GetComponent<CarSoundController>() != null ? GetComponent<CarSoundController>() as CarSoundController : null;
-		axles = GetComponent<Axles>() as Axles;
+		drivetrain = GetComponent<Drivetrain>();
+		body = transform.FindChild("Body");
+		levelControl = GameObject.Find("_logic").GetComponent<LevelController>();
+		soundControl = GetComponent<CarSoundController>();
+		axles = GetComponent<Axles>();
 		
 		// Blinker sounds stay on only when the sound controller exists and reports all three
 		// blinker clips usable, so blink() can touch soundControl without null checks.
@@ -166,7 +166,7 @@ public class CarBehavior : MonoBehaviour {
 			}
 		}
 		
-		CameraStats.camControl = Camera.main.GetComponent<CameraController>() as CameraController;
+		CameraStats.camControl = Camera.main.GetComponent<CameraController>();
 		CameraStats.camControl.carSpecDistance = CameraStats.distance;
 		CameraStats.camControl.carSpecHeight = CameraStats.height;
 		CameraStats.camControl.carSpecPitch = CameraStats.pitch;

@@ -48,9 +48,9 @@ public class CarSoundController : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		carController = GetComponent<CarController>() as CarController;
-		drivetrain = GetComponent<Drivetrain>() as Drivetrain;
-		axles = GetComponent<Axles>() as Axles;
+		carController = GetComponent<CarController>();
+		drivetrain = GetComponent<Drivetrain>();
+		axles = GetComponent<Axles>();
 		
 		loudIdleMinVolume = Mathf.Clamp01(loudIdleMinVolume);
 		

@@ -347,7 +347,7 @@ public class MobileCarController : CarController {
 		int bntSize = Mathf.FloorToInt(112.0f * ssMul) + Mathf.FloorToInt(6.0f * ssMul) * GlobalInit.Setting.ControlButtonSize;
 		// The rect is centred on the transform, so each button stays centred on its position
 		// whatever its size.
-		Rect fixedRect = new Rect(-(bntSize * 0.5f), -(bntSize * 0.5f), (float)bntSize, (float)bntSize);
+		Rect fixedRect = new Rect(-(bntSize * 0.5f), -(bntSize * 0.5f), bntSize, bntSize);
 		// The steer arrows may have been destroyed in Awake; after this wait they compare as null
 		// and are skipped.
 		yield return new WaitForSeconds(1f);

@@ -30,7 +30,7 @@ public class NpcStaticController : MonoBehaviour
 
     void Start()
     {
-        var body = transform.FindChild("Body").transform;
+        var body = transform.FindChild("Body");
 
         // Quality 2 uses the high body with medium wheels; 3 uses high for both; any unknown value
         // falls back to low.

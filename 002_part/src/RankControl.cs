@@ -226,7 +226,6 @@ public class RankControl : MonoBehaviour
     /// </summary>
     IEnumerator Rumble (Transform element, float duration)
     {
-        element = element.transform;
         Vector3 origine = element.position;
 
         while (duration > 0)

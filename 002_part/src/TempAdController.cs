@@ -23,8 +23,8 @@ public class TempAdController : MonoBehaviour {
 		label.transform.parent = transform;
 		label.transform.localPosition = new Vector3(0, 0, 101);
 		// The label font is half the banner height, for example 66 px at md gives 33.
-		label.fontSize = Mathf.RoundToInt(GlobalInit.Setting.SizeMode() == "ld" ? (float)HeightAt800x480 * 0.5f : GlobalInit.Setting.SizeMode() == "md" ? (float)HeightAt1280x800 * 0.5f :
-			GlobalInit.Setting.SizeMode() == "hd" ? (float)HeightAt1920x1080 * 0.5f : (float)HeightAt800x480 * 0.5f);
+		label.fontSize = Mathf.RoundToInt(GlobalInit.Setting.SizeMode() == "ld" ? HeightAt800x480 * 0.5f : GlobalInit.Setting.SizeMode() == "md" ? HeightAt1280x800 * 0.5f :
+			GlobalInit.Setting.SizeMode() == "hd" ? HeightAt1920x1080 * 0.5f : HeightAt800x480 * 0.5f);
 		label.alignment = TextAlignment.Left;
 		label.anchor = TextAnchor.LowerLeft;
 		label.font = infoFont;

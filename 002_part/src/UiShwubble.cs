@@ -51,7 +51,7 @@ public class UiShwubble : MonoBehaviour
 			// AnimateLocal shifts both ends by the parent's world position on that axis. For
 			// example, parent x 0.2 turns start 0.1 into 0.3. Without a parent the shift is 0. A
 			// target taken from the current position is already a world position.
-			float localCorrectPos = (AlongAxis == ShwubbleAxis.Horizontal)?((transform.transform.parent)?transform.transform.parent.position.x:0):((transform.transform.parent)?transform.transform.parent.position.y:0);
+			float localCorrectPos = (AlongAxis == ShwubbleAxis.Horizontal)?((transform.parent)?transform.parent.position.x:0):((transform.parent)?transform.parent.position.y:0);
 			
 			StartPosition += localCorrectPos;
 			if ( !ActualPositionIsTarget ) TargetPosition += localCorrectPos;
@@ -59,9 +59,9 @@ public class UiShwubble : MonoBehaviour
 		
 		if ( AlongAxis == ShwubbleAxis.Horizontal ) {
 			// The element is placed at the start at once, even when AutomaticStart is off.
-			transform.transform.position = new Vector3( StartPosition, my.position.y, my.position.z );
+			transform.position = new Vector3( StartPosition, my.position.y, my.position.z );
 		} else {
-			transform.transform.position = new Vector3( my.position.x, StartPosition, my.position.z );
+			transform.position = new Vector3( my.position.x, StartPosition, my.position.z );
 		}
 		
 		if ( DestroyOnTarget || AutomaticStart ) {
@@ -132,9 +132,9 @@ public class UiShwubble : MonoBehaviour
 			lerp = (Time.time-timeStamp) / TravelDuration;
 			
 			if (AlongAxis == ShwubbleAxis.Horizontal) {
-				transform.transform.position = new Vector3( Mathf.Lerp(from,to,lerp), my.position.y, my.position.z );
+				transform.position = new Vector3( Mathf.Lerp(from,to,lerp), my.position.y, my.position.z );
 			} else {
-				transform.transform.position = new Vector3( my.position.x, Mathf.Lerp(from,to,lerp), my.position.z );
+				transform.position = new Vector3( my.position.x, Mathf.Lerp(from,to,lerp), my.position.z );
 			}
 			
 			yield return new WaitForEndOfFrame();
@@ -142,9 +142,9 @@ public class UiShwubble : MonoBehaviour
 		
 		// final pos
 		if (AlongAxis == ShwubbleAxis.Horizontal) {
-			transform.transform.position = new Vector3( to, my.position.y, my.position.z );
+			transform.position = new Vector3( to, my.position.y, my.position.z );
 		} else {
-			transform.transform.position = new Vector3( my.position.x, to, my.position.z );
+			transform.position = new Vector3( my.position.x, to, my.position.z );
 		}
 		
 		// Offset once?

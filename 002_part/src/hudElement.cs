@@ -306,7 +306,6 @@ public class HudElement : MonoBehaviour {
 	IEnumerator Rumble (Transform element, float duration) {
 		rumble = true;
 		
-		element = element.transform;
 		Vector3 origine = element.position;
 		Color origColor = textNode.font.material.color;
 		

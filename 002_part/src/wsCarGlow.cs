@@ -110,13 +110,13 @@ public class wsCarGlow : MonoBehaviour
 		string unique = ( Random.Range(0,10000)+Random.Range(0,10000) ).ToString();
 		GameObject go = new GameObject( "refPoint"+unique );
 		refPoint = go.transform;
-		refPoint.transform.parent = transform;
+		refPoint.parent = transform;
 		refPoint.localPosition = Vector3.zero;
 		// refPoint is first parented to the glow, to copy its position and a rotation turned 180°.
 		// It is then moved to the glow's parent, so it stays put while Align rotates the glow.
 		refPoint.localRotation = Quaternion.Euler(new Vector3(0,180,0));
 		refPoint.localScale = Vector3.one;
-		refPoint.transform.parent = transform.parent;
+		refPoint.parent = transform.parent;
 		StartCoroutine(waitForCam());
 	}
 	

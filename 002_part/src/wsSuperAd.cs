@@ -212,7 +212,7 @@ public class wsSuperAd : MonoBehaviour
                     {
                         if (aTex.texture != null)
                         {
-                            createAdField((Texture2D) aTex.texture);
+                            createAdField(aTex.texture);
                             GlobalInit.ToAdCache(aTex);
                         }
                     }
@@ -242,7 +242,7 @@ public class wsSuperAd : MonoBehaviour
 		newAdField.transform.parent = transform;
 		// Zero scale with z = 1 makes the GUITexture size come only from pixelInset.
 		newAdField.transform.localScale = new Vector3(0.0f, 0.0f, 1.0f);
-		displayTex = newAdField.AddComponent<GUITexture>().guiTexture;
+		displayTex = newAdField.AddComponent<GUITexture>();
 	    displayTex.texture = tex;
 		
 		switch (AdMode)
