@@ -233,14 +233,13 @@ public class AudioEnvironment : MonoBehaviour
 			myBase.volume = baseAudio.volume;
 			// A single clip, or the first clip in FirstAsLoopOnly mode, loops on its own; several
 			// clips are switched by coroutines.
-			myBase.loop = true ? baseAudio.clips.Length <= 1 || baseAudio.mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly : false;
+			myBase.loop = baseAudio.clips.Length <= 1 || baseAudio.mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly;
 			
 			if (baseAudio.clips.Length == 1 || baseAudio.mode == AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly)
 			{
 				// Starts at a random point between 5% and 95% of the samples. Example: 44100
 				// samples gives a start between 2205 and 41895.
-				float _jitter = baseAudio.JumpInRndSample ? Random.Range(Mathf.RoundToInt(baseAudio.clips[0].samples * 0.05f), Mathf.RoundToInt(baseAudio.clips[0].samples * 0.95f)) : 0;
-				myBase.timeSamples = (int)_jitter;
+				myBase.timeSamples = baseAudio.JumpInRndSample ? Random.Range(Mathf.RoundToInt(baseAudio.clips[0].samples * 0.05f), Mathf.RoundToInt(baseAudio.clips[0].samples * 0.95f)) : 0;
 				myBase.Play();
 				// With a single clip the mode is forced to FirstAsLoopOnly, whatever was set.
 				baseAudio.mode = AudioEnvironment.BaseAudio.Mode.FirstAsLoopOnly;

@@ -124,7 +124,7 @@ public class CarBehavior : MonoBehaviour {
 		
 		// Blinker sounds stay on only when the sound controller exists and reports all three
 		// blinker clips usable, so blink() can touch soundControl without null checks.
-		BlinkerSounds = BlinkerSounds && soundControl != null && soundControl.blinkerAudioIsUsable ? true : false;
+		BlinkerSounds = BlinkerSounds && soundControl != null && soundControl.blinkerAudioIsUsable;
 		
 		if (lightFx.blinkerLeft != null && lightFx.blinkerRight != null)
 			lightFx.blinkerLeft.renderer.enabled = lightFx.blinkerRight.renderer.enabled = false;
@@ -140,10 +140,8 @@ public class CarBehavior : MonoBehaviour {
 			skidSmoke.RearLeft.enableEmission = skidSmoke.RearRight.enableEmission = false;
 		} else {
 			if (skidSmoke.RearLeft != null && skidSmoke.RearRight != null) {
-				GameObject smLeft = skidSmoke.RearLeft.gameObject;
-				GameObject smRight = skidSmoke.RearRight.gameObject;
-				Destroy(smLeft);
-				Destroy(smRight);
+				Destroy(skidSmoke.RearLeft.gameObject);
+				Destroy(skidSmoke.RearRight.gameObject);
 			}
 		}
 		
@@ -151,17 +149,13 @@ public class CarBehavior : MonoBehaviour {
 		exhaustSmoke.enable = exhaustSmoke.PsIdle != null && exhaustSmoke.PsDrive != null && GlobalInit.Setting.Quality > 2;
 		if (!exhaustSmoke.enable) {
 			if (exhaustSmoke.PsIdle != null && exhaustSmoke.PsDrive != null) {
-				GameObject idleL = exhaustSmoke.PsIdle.gameObject;
-				GameObject driveL = exhaustSmoke.PsDrive.gameObject;
-				Destroy(idleL);
-				Destroy(driveL);
+				Destroy(exhaustSmoke.PsIdle.gameObject);
+				Destroy(exhaustSmoke.PsDrive.gameObject);
 				// Dual exhaust emitters are destroyed only if the single pair existed too, since
 				// this sits inside that check.
 				if (exhaustSmoke.useDual && exhaustSmoke.PsDualIdle != null && exhaustSmoke.PsDualDrive != null) {
-					GameObject idleR = exhaustSmoke.PsDualIdle.gameObject;
-					GameObject driveR = exhaustSmoke.PsDualDrive.gameObject;
-					Destroy (idleR);
-					Destroy (driveR);
+					Destroy(exhaustSmoke.PsDualIdle.gameObject);
+					Destroy(exhaustSmoke.PsDualDrive.gameObject);
 				}
 			}
 		}
@@ -308,20 +302,18 @@ public class CarBehavior : MonoBehaviour {
 		// resets on any frame below it.
 		float calc = (axles.rearAxle.wheels[0].slipVelo + axles.rearAxle.wheels[1].slipVelo) / 2;
 		if (calc > 0.5f) { slipTime += Time.deltaTime; } else { slipTime = 0; }
-		ParticleSystem smokeLeft = skidSmoke.RearLeft;
 		float smokeValues = 5f + calc;
 		skidSmoke.RearRight.emissionRate = smokeValues;
-		smokeLeft.emissionRate = smokeValues;
+		skidSmoke.RearLeft.emissionRate = smokeValues;
 		// Smoke shows only after slip lasts longer than minSlipTime, so short slides stay clean.
 		bool skiding = slipTime > skidSmoke.minSlipTime;
 		skidSmoke.RearRight.enableEmission = skiding;
-		smokeLeft.enableEmission = skiding;									
+		skidSmoke.RearLeft.enableEmission = skiding;									
 	}
 
 	void ExhaustSmokeCalculation() {
 		// Idle smoke alpha rises with the torque share, 0.3 at zero torque.
 		float torqueCalc = drivetrain.torque / drivetrain.maxTorque;
-		float valueCalc = drivetrain.velo;
 		
 		exhaustSmoke.PsIdle.startColor = new Color(1f, 1f, 1f, 0.3f + torqueCalc);
 		if (exhaustSmoke.useDual)
@@ -329,9 +321,9 @@ public class CarBehavior : MonoBehaviour {
 			
 		// Drive smoke puffs only under throttle in the first forward gear below shotAtRpm.
 		if (carControl.accelKey && drivetrain.gear == 2 && drivetrain.rpm < exhaustSmoke.shotAtRpm) {
-			exhaustSmoke.PsDrive.emissionRate = 10f + valueCalc;
+			exhaustSmoke.PsDrive.emissionRate = 10f + drivetrain.velo;
 			if (exhaustSmoke.useDual)
-				exhaustSmoke.PsDualDrive.emissionRate = 10f + valueCalc;
+				exhaustSmoke.PsDualDrive.emissionRate = 10f + drivetrain.velo;
 		} else {
 			exhaustSmoke.PsDrive.emissionRate = 0f;
 			if (exhaustSmoke.useDual)

@@ -66,9 +66,8 @@ public class GateController : MonoBehaviour {
 			Rigidbody rb = rigidbody;
 			rb.mass = mass;
 			rb.interpolation = RigidbodyInterpolation.Interpolate;
-			// FreezeAll with FreezeRotationY removed by XOR leaves only rotation about Y free; XOR
-			// with None changes nothing.
-			rb.constraints = useConstains ? RigidbodyConstraints.FreezeAll ^ RigidbodyConstraints.FreezeRotationY ^ RigidbodyConstraints.None : RigidbodyConstraints.None;
+			// FreezeAll with FreezeRotationY removed by XOR leaves only rotation about Y free.
+			rb.constraints = useConstains ? RigidbodyConstraints.FreezeAll ^ RigidbodyConstraints.FreezeRotationY : RigidbodyConstraints.None;
 			
 			gameObject.AddComponent<HingeJoint>();
 			HingeJoint j = hingeJoint;

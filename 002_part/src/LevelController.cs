@@ -304,7 +304,7 @@ public class LevelController : MonoBehaviour {
                 outHUD.SectorTime.setText(Mathf.Clamp(Mathf.RoundToInt(sectorTimer.current), 0, 1000), "sec", true);
                 // Once failed, the branch above is skipped on later frames, so the timer freezes
                 // at its last value.
-                sectorTimer.failed = sectorTimer.current <= 0.0f ? true : false;
+                sectorTimer.failed = sectorTimer.current <= 0.0f;
             }
             else if (outHUD.SectorTime.visible == true)
             {

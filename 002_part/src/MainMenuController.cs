@@ -327,7 +327,7 @@ public class MainMenuController : MonoBehaviour
 
             if (Input.GetMouseButtonDown(0) && mainMenu.AdSet.HitTest(Input.mousePosition) && mainMenu.AdSet.enabled)
             {
-                GlobalInit.PolicyConsented = false; ;
+                GlobalInit.PolicyConsented = false;
                 Application.LoadLevel("loader_policy");
             }
         }
@@ -748,13 +748,13 @@ public class MainMenuController : MonoBehaviour
         }
 
         StartCoroutine(Shwubble(mainMenu.Start, visible, mainMenu.Start.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(mainMenu.Options, visible, mainMenu.Options.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(mainMenu.Credits, visible, mainMenu.Credits.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(mainMenu.Exit, visible, mainMenu.Exit.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset - 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         mainMenu.Fakkebuk.GetComponent<HudElement>().blend(visible);
         mainMenu.More.GetComponent<HudElement>().blend(visible);
         mainMenu.Version.enabled = visible;
@@ -776,7 +776,7 @@ public class MainMenuController : MonoBehaviour
 
         if (visible)
         {
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
         }
         else
         {
@@ -786,19 +786,19 @@ public class MainMenuController : MonoBehaviour
         }
 
         StartCoroutine(Shwubble(optionMenu.SoundFx, visible, optionMenu.SoundFx.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.MusicMenu, visible, optionMenu.MusicMenu.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.Quality, visible, optionMenu.Quality.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.InputType, visible, optionMenu.InputType.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.MirrorHud, visible, optionMenu.MirrorHud.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.AutoRev, visible, optionMenu.AutoRev.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.SetControlSize, visible, optionMenu.SetControlSize.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset - 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
 
         StartCoroutine(Shwubble(optionMenu.SoundFxSwitch, visible, optionMenu.SoundFxSwitch.shwubbleParameter.fromToSide));
         StartCoroutine(Shwubble(optionMenu.MusicMenuSwitch, visible, optionMenu.MusicMenuSwitch.shwubbleParameter.fromToSide));
@@ -806,7 +806,7 @@ public class MainMenuController : MonoBehaviour
         StartCoroutine(Shwubble(optionMenu.InputTypeSwitch, visible, optionMenu.InputTypeSwitch.shwubbleParameter.fromToSide));
         StartCoroutine(Shwubble(optionMenu.MirrorHudSwitch, visible, optionMenu.MirrorHudSwitch.shwubbleParameter.fromToSide));
         StartCoroutine(Shwubble(optionMenu.AutoRevSwitch, visible, optionMenu.AutoRevSwitch.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset - 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(optionMenu.Back, visible, optionMenu.Back.shwubbleParameter.fromToSide));
 
         optionMenu.active = visible;
@@ -816,7 +816,7 @@ public class MainMenuController : MonoBehaviour
     {
         if (visible)
         {
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
         }
         else
         {
@@ -833,7 +833,7 @@ public class MainMenuController : MonoBehaviour
     {
         if (visible)
         {
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
         }
         else
         {
@@ -841,14 +841,14 @@ public class MainMenuController : MonoBehaviour
         }
 
         StartCoroutine(Shwubble(creditsMenu.header, visible, creditsMenu.header.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(creditsMenu.names, visible, creditsMenu.names.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         // The staff entries reuse the side parameters of the header and names entries.
         StartCoroutine(Shwubble(creditsMenu.stHeader, visible, creditsMenu.header.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(creditsMenu.stNames, visible, creditsMenu.names.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(creditsMenu.disclaimer, visible, creditsMenu.disclaimer.shwubbleParameter.fromToSide));
         // Logos appear one after another, 0.25 s apart, after a longer pause than the text
         // entries.
@@ -868,7 +868,7 @@ public class MainMenuController : MonoBehaviour
         if (visible)
         {
             StartCoroutine(MusicVolumeFade(0.3f));
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
             // Car state is read after the menu-out wait so the start caption and rank display
             // match the car shown.
             refreshCarState();
@@ -882,13 +882,13 @@ public class MainMenuController : MonoBehaviour
         }
 
         StartCoroutine(Shwubble(carSelectionMenu.carName, visible, carSelectionMenu.carName.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(carSelectionMenu.next, visible, carSelectionMenu.next.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(carSelectionMenu.previous, visible, carSelectionMenu.previous.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(carSelectionMenu.start, visible, carSelectionMenu.start.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(carSelectionMenu.back, visible, carSelectionMenu.back.shwubbleParameter.fromToSide));
 
         carSelectionMenu.active = visible;
@@ -904,7 +904,7 @@ public class MainMenuController : MonoBehaviour
             difficultyMenu.rankEasy.setText(carsEasyRank, "/" + possibleStarsEasy.ToString(), false);
             difficultyMenu.rankNormal.setText(carsNormalRank, "/" + possibleStarsNormal.ToString(), false);
 
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
 
             if (!difficultyMenu.rankEasy.visible)
                 difficultyMenu.rankEasy.blend(true);
@@ -925,12 +925,12 @@ public class MainMenuController : MonoBehaviour
 
         // Fades only the overlay here; the mission buttons are left alone.
         StartCoroutine(MissionMenusOverlay(visible,true));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(difficultyMenu.title, visible, difficultyMenu.title.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(difficultyMenu.easy, visible, difficultyMenu.easy.shwubbleParameter.fromToSide));
         StartCoroutine(Shwubble(difficultyMenu.normal, visible, difficultyMenu.normal.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(difficultyMenu.back, visible, difficultyMenu.back.shwubbleParameter.fromToSide));
 
         difficultyMenu.underlay.guiTexture.enabled = visible;
@@ -947,7 +947,7 @@ public class MainMenuController : MonoBehaviour
 
         if (visible)
         {
-            yield return new WaitForSeconds(MenuOutTime + 0.0f);
+            yield return new WaitForSeconds(MenuOutTime);
         }
         else
         {
@@ -957,13 +957,13 @@ public class MainMenuController : MonoBehaviour
         }
 
         StartCoroutine(MissionMenusOverlay(visible,false));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(MissionMenu.name, visible, MissionMenu.name.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(MissionMenu.previous, visible, MissionMenu.previous.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(MissionMenu.next, visible, MissionMenu.next.shwubbleParameter.fromToSide));
-        yield return new WaitForSeconds(BlendInOffset + 0.0f);
+        yield return new WaitForSeconds(BlendInOffset);
         StartCoroutine(Shwubble(MissionMenu.back, visible, MissionMenu.back.shwubbleParameter.fromToSide));
         MissionMenu.active = visible;
     }
@@ -1088,11 +1088,9 @@ public class MainMenuController : MonoBehaviour
 
         // The target page is clamped to 0..100 and taken if it holds at least one mission, e.g. 14
         // missions allow pages 0 to 2 (missions 13 and 14 on page 2), and page 3 is refused.
-        int selPageIndex =  1 + Mathf.Clamp(pageIndex + f, 0, 100);
-        if ((selPageIndex - 1) * 6 < getMaxLength)
-        { pageIndex = selPageIndex - 1; }
-        else
-        { pageIndex = pageIndex; }
+        int selPageIndex = Mathf.Clamp(pageIndex + f, 0, 100);
+        if (selPageIndex * 6 < getMaxLength)
+        { pageIndex = selPageIndex; }
 
         // Buttons are refreshed only when the page actually changed.
         if (pageIndex != hPageIndex)

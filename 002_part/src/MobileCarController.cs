@@ -304,12 +304,7 @@ public class MobileCarController : CarController {
 		// With maximumAngle 500, a wheel angle of 250 gives -0.5, and the clamped range ±500 gives
 		// ±1.
 		float maxBigSpin = -steeringWheel.maximumAngle - steeringWheel.maximumAngle;
-		float max2 = -2f;
-		
-		float _vl = max2 / maxBigSpin;
-		float _vl2 = -wheelAngle * _vl;
-		
-		this.wheelAngleConverted = _vl2;
+		this.wheelAngleConverted = -wheelAngle * (-2f / maxBigSpin);
 	}
 
 	void OnGUI() {
@@ -326,8 +321,7 @@ public class MobileCarController : CarController {
 	}
 
 	public void hudVisibility(bool show) {
-		Color tempColor2 = new Color(0.5f, 0.5f, 0.5f, (show) ? .4f : 0f);
-		Color tempColor = tempColor2;
+		Color tempColor = new Color(0.5f, 0.5f, 0.5f, (show) ? .4f : 0f);
 		throttleButton.texture.color = tempColor;
 		camTop.texture.color = tempColor;
 		camReset.texture.color = tempColor;
@@ -342,7 +336,6 @@ public class MobileCarController : CarController {
 	}
 	
 	IEnumerator LateResize () {
-		Vector2 screen = new Vector2((float)Screen.width, (float)Screen.height);
 		float ssMul = GlobalInit.Setting.SizeMul;
 		int bntSize = Mathf.FloorToInt(112.0f * ssMul) + Mathf.FloorToInt(6.0f * ssMul) * GlobalInit.Setting.ControlButtonSize;
 		// The rect is centred on the transform, so each button stays centred on its position

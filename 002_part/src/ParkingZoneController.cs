@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 /// <summary>
 /// A numbered parking zone. It is active when the level's zoneID equals id; it passes when both car
@@ -52,7 +51,6 @@ public class ParkingZoneController : MonoBehaviour
     [HideInInspector] public bool passed;
 
     private Material decalTex;
-    private static Dictionary<string, int> dg;
 
     void Start()
     {
@@ -135,14 +133,9 @@ public class ParkingZoneController : MonoBehaviour
 
                 if(frontChecked && rearChecked && timeToClear > 0.01f)
                 {
-                    // Maps elapsed time to 8 wait frames: the slope is -8 / -clearingTime. With
+                    // Maps elapsed time to 8 wait frames: the slope is 8 / clearingTime. With
                     // clearingTime 5, 2.5 s gives 4.0, so frame 4, clamped to the last texture.
-                    var mDenominator = 0 - clearingTime;
-                    // Integer -8 becomes a float when divided by the float denominator.
-                    var mNumerator = -8;
-                    var mSlope = mNumerator / mDenominator;
-                    var mTime = timeToClear * mSlope;
-                    finalValue = mTime;
+                    finalValue = timeToClear * (8f / clearingTime);
 
                     decalTex.mainTexture = parkZoneDecal.texWait[Mathf.Clamp(Mathf.FloorToInt(finalValue), 0, parkZoneDecal.texWait.Length - 1)];
                     renderer.material.SetColor("_TintColor", waitColor);

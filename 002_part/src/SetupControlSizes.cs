@@ -14,15 +14,14 @@ public class SetupControlSizes : MonoBehaviour
 		
 		public void Visible(bool state)
 		{
-			// The double negation uses Unity's object-to-bool conversion, so destroyed or
-			// unassigned components are skipped.
-			if (!!Graphic) Graphic.enabled = state;
-			if (!!Message) Message.enabled = state;
+			// Unity's object-to-bool conversion skips destroyed or unassigned components.
+			if (Graphic) Graphic.enabled = state;
+			if (Message) Message.enabled = state;
 		}
 		
 		public void TextMsgReplace(string msg)
 		{
-			if (!!Message) Message.text = msg;
+			if (Message) Message.text = msg;
 		}
 	}
 	

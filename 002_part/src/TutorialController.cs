@@ -91,7 +91,7 @@ public class TutorialController : MonoBehaviour {
 				aText.text = captions[index].English;
 				break;
 			}
-		} else { Debug.LogError("Emtpy field @element" + index + " detected! Please fill it."); return; };
+		} else { Debug.LogError("Emtpy field @element" + index + " detected! Please fill it."); return; }
 		StartCoroutine(clickCd());
 	}
 

@@ -132,7 +132,7 @@ public class TutorialZone : MonoBehaviour {
 				aText.text = captions[index].English;
 				break;
 			}
-		} else { Debug.LogError("Emtpy field @element" + index + " detected! Please fill it."); return; };
+		} else { Debug.LogError("Emtpy field @element" + index + " detected! Please fill it."); return; }
 	}
 
 	IEnumerator moveTarget() {

@@ -155,8 +155,6 @@ public class HudElement : MonoBehaviour {
 		// screen position
 		switch (position.anchor) {
 		case PositionProp.Anchor.Center:
-			rect = rect;
-			
 			textOffset = new Vector2(attachedText.xPixelOffset, attachedText.yPixelOffset);
 			// outside is the off-screen point. Left anchors move left by outsideFactor, right
 			// anchors and Center move right, and the top and bottom centres move up or down.

@@ -185,8 +185,7 @@ public class wsCarGlow : MonoBehaviour
 
 	void Align () {
 
-		Quaternion _Rotation = Quaternion.Euler (observer.eulerAngles.x,observer.eulerAngles.y,observer.eulerAngles.z);
-		flare.transform.rotation = _Rotation;
+		flare.transform.rotation = Quaternion.Euler (observer.eulerAngles.x,observer.eulerAngles.y,observer.eulerAngles.z);
 	}
 	
 	
@@ -285,7 +284,6 @@ public class wsCarGlow : MonoBehaviour
 		
 		// This is a linear map, and minDist must differ from maxDist. With the defaults, distance
 		// 1 gives 0.3, 6 gives 2.0, and 3.5 gives 1.15.
-		float zoomValue = Zoom.minZoom + (observerDistClamped - Zoom.minDist) * (Zoom.maxZoom - Zoom.minZoom) / (Zoom.maxDist - Zoom.minDist);
-		return zoomValue;
+		return Zoom.minZoom + (observerDistClamped - Zoom.minDist) * (Zoom.maxZoom - Zoom.minZoom) / (Zoom.maxDist - Zoom.minDist);
 	}
 }

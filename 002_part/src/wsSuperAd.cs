@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 using System;
 
 /// <summary>
@@ -109,10 +108,6 @@ public class wsSuperAd : MonoBehaviour
 	private bool swapNow;
 	private bool clicked;
 	private int useBackLink;
-	/// <summary>
-	/// Declared but not used in the code shown.
-	/// </summary>
-	private static Dictionary<string,int> cu;
 
 	/// <summary>
 	/// Checks the parameter and aligment of the advertise to prevent displaying errors.
@@ -302,7 +297,7 @@ public class wsSuperAd : MonoBehaviour
 		}
 
 		// Right edge at the reference anchor, placed 2 px below the field's y offset.
-		return new Rect(-w, attachTo.y + -(h + 2), w, h);
+		return new Rect(-w, attachTo.y - (h + 2), w, h);
 	}
 	
 	
