@@ -197,8 +197,8 @@ public class AdProviderInfo
             {
                 // Any field after the third is ignored; a name or URL containing '|' would be
                 // split and misread.
-                string[] info4 = line.Split('|');
-                if (info4.Length >= 3) result.Add(new AdProviderInfo(info4[0], info4[1], info4[2]));
+                string[] fields = line.Split('|');
+                if (fields.Length >= 3) result.Add(new AdProviderInfo(fields[0], fields[1], fields[2]));
             }
         }
         return result.ToArray();

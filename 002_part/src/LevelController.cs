@@ -190,8 +190,8 @@ public class LevelController : MonoBehaviour {
         hudControl = GameObject.Find("Car").GetComponent<MobileCarController>();
         // The overlay rect reaches 2 pixels past every screen edge so no border shows at the
         // edges.
-        Rect Overload = new Rect(-2, -2, Screen.width + 4, Screen.height + 4);
-        PauseDialog.Overlay.pixelInset = FinishVictory.Overlay.pixelInset = FinishFailed.Overlay.pixelInset = Overload;
+        Rect overlayInset = new Rect(-2, -2, Screen.width + 4, Screen.height + 4);
+        PauseDialog.Overlay.pixelInset = FinishVictory.Overlay.pixelInset = FinishFailed.Overlay.pixelInset = overlayInset;
         PauseDialog.Overlay.guiTexture.enabled = FinishVictory.Overlay.guiTexture.enabled = FinishFailed.Overlay.guiTexture.enabled = false;
         PauseDialog.Overlay.transform.position = new Vector3(0, 0, 4);
         simLoad.gameObject.SetActive(false);

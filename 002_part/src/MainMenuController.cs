@@ -1081,15 +1081,15 @@ public class MainMenuController : MonoBehaviour
 
     #region METHODS
 
-    private void switchPage(int f)
+    private void switchPage(int direction)
     {
         int hPageIndex = pageIndex;
-        int getMaxLength = easyMode ? GlobalInit.CarStates[csIndex - 1].MissionEasyConditions.Length : GlobalInit.CarStates[csIndex - 1].MissionConditions.Length;
+        int missionCount = easyMode ? GlobalInit.CarStates[csIndex - 1].MissionEasyConditions.Length : GlobalInit.CarStates[csIndex - 1].MissionConditions.Length;
 
         // The target page is clamped to 0..100 and taken if it holds at least one mission, e.g. 14
         // missions allow pages 0 to 2 (missions 13 and 14 on page 2), and page 3 is refused.
-        int selPageIndex = Mathf.Clamp(pageIndex + f, 0, 100);
-        if (selPageIndex * 6 < getMaxLength)
+        int selPageIndex = Mathf.Clamp(pageIndex + direction, 0, 100);
+        if (selPageIndex * 6 < missionCount)
         { pageIndex = selPageIndex; }
 
         // Buttons are refreshed only when the page actually changed.

@@ -137,10 +137,10 @@ public class MobileCarController : CarController {
             float tiltMax = 0.025f;
 			
 			// keep the central position tilt...
-			float ITM_TILT = tilt < tiltMin ? Mathf.Clamp(tilt, -1f, tiltMin) : tilt > tiltMax ? Mathf.Clamp(tilt, tiltMax, 1f) : 0f;
+			float clampedTilt = tilt < tiltMin ? Mathf.Clamp(tilt, -1f, tiltMin) : tilt > tiltMax ? Mathf.Clamp(tilt, tiltMax, 1f) : 0f;
 			
-			float tilt2 = (ITM_TILT < 0.0f ? -Mathf.Pow(-ITM_TILT, 1.5f) : Mathf.Pow(ITM_TILT, 1.5f));
-			steerInput = tilt2 * 3.45f;
+			float curvedTilt = (clampedTilt < 0.0f ? -Mathf.Pow(-clampedTilt, 1.5f) : Mathf.Pow(clampedTilt, 1.5f));
+			steerInput = curvedTilt * 3.45f;
 		}else{
 			steerInput = 0;
 		}
@@ -337,10 +337,10 @@ public class MobileCarController : CarController {
 	
 	IEnumerator LateResize () {
 		float ssMul = GlobalInit.Setting.SizeMul;
-		int bntSize = Mathf.FloorToInt(112.0f * ssMul) + Mathf.FloorToInt(6.0f * ssMul) * GlobalInit.Setting.ControlButtonSize;
+		int buttonSize = Mathf.FloorToInt(112.0f * ssMul) + Mathf.FloorToInt(6.0f * ssMul) * GlobalInit.Setting.ControlButtonSize;
 		// The rect is centred on the transform, so each button stays centred on its position
 		// whatever its size.
-		Rect fixedRect = new Rect(-(bntSize * 0.5f), -(bntSize * 0.5f), bntSize, bntSize);
+		Rect fixedRect = new Rect(-(buttonSize * 0.5f), -(buttonSize * 0.5f), buttonSize, buttonSize);
 		// The steer arrows may have been destroyed in Awake; after this wait they compare as null
 		// and are skipped.
 		yield return new WaitForSeconds(1f);

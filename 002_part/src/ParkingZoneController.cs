@@ -106,14 +106,14 @@ public class ParkingZoneController : MonoBehaviour
             // heading is shown.
             if(levelControl.zoneID == id && !passed && Vector3.Distance(cars_front.position, transform.position) < 3f)
             {
-                var dist_1 = Vector3.Distance(cars_front.position, test_front.position);
-                var dist_2 = Vector3.Distance(cars_rear.position, test_rear.position);
+                var frontDist = Vector3.Distance(cars_front.position, test_front.position);
+                var rearDist = Vector3.Distance(cars_rear.position, test_rear.position);
                 // Signed heading difference in the range -180 to 180; more than 110 degrees either
                 // way counts as facing the wrong way.
                 var dif = Mathf.DeltaAngle(cars_front.rotation.eulerAngles.y, test_front.rotation.eulerAngles.y);
                 
-                frontChecked = dist_1 < precision;
-                rearChecked = dist_2 < precision;
+                frontChecked = frontDist < precision;
+                rearChecked = rearDist < precision;
                 wrongTurn = dif > 110f || dif < -110f;
 
                 if(wrongTurn && decalTex.mainTexture != parkZoneDecal.texTurn)

@@ -34,8 +34,8 @@ public class PolicyController : MonoBehaviour
 	
 	
 	//--------------------------------------------------
-	private Color start1 = new Color(0.03922f, 0.03922f, 0.03922f, 0.5f);
-	private Color end1		= new Color(0.86275f, 0.86275f, 0.86275f, 0.5f);
+	private Color backgroundFrom = new Color(0.03922f, 0.03922f, 0.03922f, 0.5f);
+	private Color backgroundTo = new Color(0.86275f, 0.86275f, 0.86275f, 0.5f);
 	//--------------------------------------------------
 	
 	
@@ -83,7 +83,7 @@ public class PolicyController : MonoBehaviour
 	void Update()
 	{
 		// Debug-Move
-		camera.backgroundColor = Color.Lerp(start1, end1, Time.timeSinceLevelLoad);
+		camera.backgroundColor = Color.Lerp(backgroundFrom, backgroundTo, Time.timeSinceLevelLoad);
 
 		#region Scroll Control
 

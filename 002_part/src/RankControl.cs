@@ -32,9 +32,9 @@ public class RankControl : MonoBehaviour
         // The inset is centred on the GUITexture position by offsetting half the texture size,
         // e.g. a 128x128 star gives (-64, -64, 128, 128); the three stars share one texture and
         // inset.
-        Rect startInset = hd ? new Rect(-(StarHD.width / 2f), -(StarHD.height / 2f), StarHD.width, StarHD.height) : new Rect(-(StarLD.width / 2f), -(StarLD.height / 2f), StarLD.width, StarLD.height);
+        Rect starInset = hd ? new Rect(-(StarHD.width / 2f), -(StarHD.height / 2f), StarHD.width, StarHD.height) : new Rect(-(StarLD.width / 2f), -(StarLD.height / 2f), StarLD.width, StarLD.height);
         StarA.texture = StarC.texture = StarB.texture = hd ? StarHD : StarLD;
-        StarA.pixelInset = StarC.pixelInset = StarB.pixelInset = startInset;
+        StarA.pixelInset = StarC.pixelInset = StarB.pixelInset = starInset;
         Rect perfectInset = hd ? new Rect(-(PerfectHD.width / 2f), -(PerfectHD.height / 2f), PerfectHD.width, PerfectHD.height) : new Rect(-(PerfectLD.width / 2f), -(PerfectLD.height / 2f), PerfectLD.width, PerfectLD.height);
         Perfect.texture = hd ? PerfectHD : PerfectLD;
         Perfect.pixelInset = perfectInset;

@@ -75,7 +75,7 @@ public class UiTextBuilder : MonoBehaviour
 			adoptedSizeMode = string.Empty;
 		}
 		
-		string texPath = "UI/"+((SubPath.Length>0)?SubPath+"/":string.Empty)+this.FontName+adoptedSizeMode;
+		string fontPath = "UI/"+((SubPath.Length>0)?SubPath+"/":string.Empty)+this.FontName+adoptedSizeMode;
 		
 		
 		float adoptedFontSize = 0;
@@ -108,7 +108,7 @@ public class UiTextBuilder : MonoBehaviour
 			}
 		}
 				
-		Font guiFont = (Font)Resources.Load(texPath,typeof(Font));
+		Font guiFont = (Font)Resources.Load(fontPath,typeof(Font));
 		this.element.font = guiFont;
 		this.element.material = guiFont.material;
 		// A fontSize of 0 keeps the font's own size for non-dynamic fonts.

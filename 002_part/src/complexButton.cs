@@ -122,16 +122,16 @@ public class ComplexButton : MonoBehaviour {
 		
 		// The glow size is authored for HD, and LD uses it divided by 2.15. For example, 215px
 		// becomes 100px.
-		float i = hd ? count.glowSizeInPx.x : count.glowSizeInPx.x / 2.15f;
-		float a = hd ? count.glowSizeInPx.y : count.glowSizeInPx.y / 2.15f;
+		float glowWidth = hd ? count.glowSizeInPx.x : count.glowSizeInPx.x / 2.15f;
+		float glowHeight = hd ? count.glowSizeInPx.y : count.glowSizeInPx.y / 2.15f;
 		
-		// The glow is centred horizontally but sits off-centre vertically. With a = 100, it spans
-		// from y = -37 to 63 around the pivot.
+		// The glow is centred horizontally but sits off-centre vertically. With a height of 100, it
+		// spans from y = -37 to 63 around the pivot.
 		glow.pixelInset = new Rect(
-			-(i * 0.5f),
-			-(a * 0.37f),
-			i,
-			a);
+			-(glowWidth * 0.5f),
+			-(glowHeight * 0.37f),
+			glowWidth,
+			glowHeight);
 		glow.color = count.glowRecolor;
 		glow.transform.localPosition = Vector3.zero;
 		glow.enabled = false;
