@@ -129,7 +129,7 @@ public class InterstitialAd : MonoBehaviour, InterstitialManager.IInterstitialAd
 	/// Called internally to retry loading an Ad at a later time.
 	/// </summary>
 	protected IEnumerator RetryLater_Coroutine(int seconds) {
-		Debug.Log((string.Format("Retrying to load interstitial ad in {0} sec..", seconds)));
+		Debug.Log(string.Format("Retrying to load interstitial ad in {0} sec..", seconds));
 		yield return new WaitForSeconds(seconds);
 
 		// A disabled component skips the retry; OnEnable loads again anyway.
